@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace ObsaRa
+{
+    public static class Defines
+    {
+        /// <summary>
+        /// RenderManager's arrays are hard-sized to 11, so changing this value needs matching array
+        /// sizes.
+        /// </summary>
+        public const int NUMBER_OF_LAYERS = 11; //List of layers and how many should appear for sorting.
+        //0 is the most back
+        //10 is the most front.
+        //Also defines how many lists are created for rendering.
+
+        public const bool FULL_SCREEN = false;
+
+        /// <summary>
+        /// Matches the four camera and viewport slots in RenderManager.
+        /// </summary>
+        public const int MAX_NUMBER_OF_PLAYERS = 4;
+
+        public const string GAME_NAME = "CarGame01";
+
+        //Transformer Defines
+        public const float TRANSFORM_BOARDER_SIZE = 1.3f;
+        public const float TRANSFORM_CORNER_RADIUS = 0.5f;
+
+        //MAX Number of Viewports. We might want to have two choices for max number of players.
+        //2 for space part and 4 for Top down carnage.
+        public const int MAX_NUMBER_OF_VIEWPORTS = 4;
+    }
+}

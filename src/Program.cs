@@ -1,0 +1,43 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Storage;
+
+namespace ObsaRa
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Static method that will execute the class specified
+        /// </summary>
+        public static void Run<T>() where T : Game, new()
+        {
+            try
+            {
+                using (T game = new T())
+                    game.Run();
+            }
+            catch (Exception ex)
+            {
+                using (var game = new ExceptionGame(ex))
+                    game.Run();
+            }
+        }
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            using (Game1 game = new Game1())
+            {
+                game.Run();
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ObsaRa
+{
+    /// <summary>
+    /// Empty placeholder type with no state.
+    /// </summary>
+    public class Statistics
+    {
+        public Statistics()
+        {
+        }
+    }
+}
