@@ -222,10 +222,10 @@ namespace ObsaRa
 			// maximum of 1920, 225 becomes 225*1280/1920 = 150. Width and height stay at 450x225
 			// and are not scaled.
 			Microsoft.Xna.Framework.Rectangle rectangle = new Microsoft.Xna.Framework.Rectangle(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
-			this.m_xGame.m_xGUIManager.DrawImage(levelTexture, rectangle, Microsoft.Xna.Framework.Graphics.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(levelTexture, rectangle, Microsoft.Xna.Framework.Color.White);
 			if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode && this.m_iSelectedIndex > 4)
 			{
-				this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, rectangle, Microsoft.Xna.Framework.Graphics.Color.White);
+				this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, rectangle, Microsoft.Xna.Framework.Color.White);
 			}
 			// The frame grows by 10 and shifts back by 5, which leaves a 5-pixel border on every
 			// side of the thumbnail.
@@ -234,7 +234,7 @@ namespace ObsaRa
 			rectangle.X -= 5;
 			rectangle.Y -= 5;
 			Microsoft.Xna.Framework.Graphics.Texture2D frameTexture = this.m_xGame.m_xTextureManager.GetTexture("SelectionFrame").m_xTexture;
-			this.m_xGame.m_xGUIManager.DrawImage(frameTexture, rectangle, Microsoft.Xna.Framework.Graphics.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(frameTexture, rectangle, Microsoft.Xna.Framework.Color.White);
 			// The previous thumbnail is drawn at half opacity (alpha 125) to the left of the
 			// selection.
 			if (this.m_iSelectedIndex > 0)
@@ -242,12 +242,12 @@ namespace ObsaRa
 				Microsoft.Xna.Framework.Rectangle safeArea2 = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D previousTexture = this.m_xGame.m_xTextureManager.GetTexture(this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex - 1].sName).m_xTexture;
 				Microsoft.Xna.Framework.Rectangle previousRect = new Microsoft.Xna.Framework.Rectangle(safeArea2.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea2.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
-				Microsoft.Xna.Framework.Graphics.Color color = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, 125);
+				Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(255, 255, 255, 125);
 				this.m_xGame.m_xGUIManager.DrawImage(previousTexture, previousRect, color);
 				// The trial overlay rule is index above 4, the same as for the centre thumbnail.
 				if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode && this.m_iSelectedIndex - 1 > 4)
 				{
-					this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, previousRect, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, previousRect, Microsoft.Xna.Framework.Color.White);
 				}
 			}
 			// This is limited by the whole level list, not the unlocked count, so the first locked
@@ -257,11 +257,11 @@ namespace ObsaRa
 				Microsoft.Xna.Framework.Rectangle safeArea3 = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D nextTexture = this.m_xGame.m_xTextureManager.GetTexture(this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex + 1].sName).m_xTexture;
 				Microsoft.Xna.Framework.Rectangle nextRect = new Microsoft.Xna.Framework.Rectangle(safeArea3.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea3.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
-				Microsoft.Xna.Framework.Graphics.Color color2 = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, 125);
+				Microsoft.Xna.Framework.Color color2 = new Microsoft.Xna.Framework.Color(255, 255, 255, 125);
 				this.m_xGame.m_xGUIManager.DrawImage(nextTexture, nextRect, color2);
 				if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode && this.m_iSelectedIndex + 1 > 4)
 				{
-					this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, nextRect, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, nextRect, Microsoft.Xna.Framework.Color.White);
 				}
 			}
 		}
@@ -286,24 +286,24 @@ namespace ObsaRa
 				if (progressLevelData.fBestTime < level.m_xLevelData.m_fGoldTime)
 				{
 					Microsoft.Xna.Framework.Point location = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location, Microsoft.Xna.Framework.Color.White);
 				}
 				else if (progressLevelData.fBestTime < level.m_xLevelData.m_fSilverTime)
 				{
 					Microsoft.Xna.Framework.Point location2 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location2, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location2, Microsoft.Xna.Framework.Color.White);
 				}
 				else if (progressLevelData.fBestTime < level.m_xLevelData.m_fBronsTime)
 				{
 					Microsoft.Xna.Framework.Point location3 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location3, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location3, Microsoft.Xna.Framework.Color.White);
 				}
 			}
 			if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].bHasFoundSecret)
 			{
 				Microsoft.Xna.Framework.Rectangle safeArea2 = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Point location4 = new Microsoft.Xna.Framework.Point(safeArea2.Center.X - 150 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea2.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-				this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location4, Microsoft.Xna.Framework.Graphics.Color.White);
+				this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location4, Microsoft.Xna.Framework.Color.White);
 			}
 			if (this.m_iSelectedIndex > 0)
 			{
@@ -314,17 +314,17 @@ namespace ObsaRa
 					if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fGoldTime)
 					{
 						Microsoft.Xna.Framework.Point location5 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location5, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location5, Microsoft.Xna.Framework.Color.White);
 					}
 					else if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fSilverTime)
 					{
 						Microsoft.Xna.Framework.Point location6 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location6, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location6, Microsoft.Xna.Framework.Color.White);
 					}
 					else if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fBronsTime)
 					{
 						Microsoft.Xna.Framework.Point location7 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location7, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location7, Microsoft.Xna.Framework.Color.White);
 					}
 				}
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex - 1].bHasFoundSecret)
@@ -333,7 +333,7 @@ namespace ObsaRa
 					// The secret icon sits 75 design units right of the medal for the same level,
 					// the same spacing used for the centre and next slots.
 					Microsoft.Xna.Framework.Point location8 = new Microsoft.Xna.Framework.Point(safeArea3.Center.X - 625 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea3.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location8, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location8, Microsoft.Xna.Framework.Color.White);
 				}
 			}
 			// Unlike DrawLevels, medals for the next level are drawn only while it is unlocked.
@@ -346,24 +346,24 @@ namespace ObsaRa
 					if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fGoldTime)
 					{
 						Microsoft.Xna.Framework.Point location9 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location9, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location9, Microsoft.Xna.Framework.Color.White);
 					}
 					else if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fSilverTime)
 					{
 						Microsoft.Xna.Framework.Point location10 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location10, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location10, Microsoft.Xna.Framework.Color.White);
 					}
 					else if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fBronsTime)
 					{
 						Microsoft.Xna.Framework.Point location11 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location11, Microsoft.Xna.Framework.Graphics.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location11, Microsoft.Xna.Framework.Color.White);
 					}
 				}
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex + 1].bHasFoundSecret)
 				{
 					Microsoft.Xna.Framework.Rectangle safeArea4 = this.m_xGame.m_xGUIManager.SafeArea;
 					Microsoft.Xna.Framework.Point location12 = new Microsoft.Xna.Framework.Point(safeArea4.Center.X + 325 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea4.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location12, Microsoft.Xna.Framework.Graphics.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location12, Microsoft.Xna.Framework.Color.White);
 				}
 			}
 		}
@@ -377,20 +377,20 @@ namespace ObsaRa
 			// Without a clear, the best time shows as dashes rather than a stored value.
 			if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].bHasClearedLevel)
 			{
-				this.m_xGame.m_xGUIManager.DrawString("Best Time: " + HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].fBestTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
+				this.m_xGame.m_xGUIManager.DrawString("Best Time: " + HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].fBestTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 			else
 			{
-				this.m_xGame.m_xGUIManager.DrawString("Best Time: ---", new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
+				this.m_xGame.m_xGUIManager.DrawString("Best Time: ---", new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 			// Target rows are 70 design units apart, and each time label sits 30 units below its
 			// medal icon.
-			this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 440 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Graphics.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fGoldTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 470 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
-			this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 510 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Graphics.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fSilverTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 540 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
-			this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 580 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Graphics.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fBronsTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 610 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 440 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fGoldTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 470 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 510 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fSilverTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 540 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 580 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fBronsTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 610 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 		}
 
 		/// <summary>
@@ -406,11 +406,11 @@ namespace ObsaRa
 				Microsoft.Xna.Framework.Rectangle safeArea = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D lockTexture = this.m_xGame.m_xTextureManager.GetTexture("Lock").m_xTexture;
 				Microsoft.Xna.Framework.Rectangle destPos = new Microsoft.Xna.Framework.Rectangle(safeArea.Center.X + 350 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 125 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 250, 150);
-				Microsoft.Xna.Framework.Graphics.Color color = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, 255);
+				Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(255, 255, 255, 255);
 				this.m_xGame.m_xGUIManager.DrawImage(lockTexture, destPos, color);
 				GUIManager guiManager = this.m_xGame.m_xGUIManager;
 				int points = this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex + 1].iPoints;
-				guiManager.DrawString(points.ToString(), new Microsoft.Xna.Framework.Vector2((float)(safeArea.Center.X + 450 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX), (float)(safeArea.Top + 300 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
+				guiManager.DrawString(points.ToString(), new Microsoft.Xna.Framework.Vector2((float)(safeArea.Center.X + 450 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX), (float)(safeArea.Top + 300 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 		}
 
@@ -430,11 +430,11 @@ namespace ObsaRa
 			// The height is stretched by 1/2 and shrunk by 1/5 with integer division: a 100-pixel
 			// texture gives 100 + 50 - 20 = 130.
 			destPos.Height = carTexture.Height + carTexture.Height / 2 - carTexture.Height / 5;
-			this.m_xGame.m_xGUIManager.DrawImage(carTexture, destPos, Microsoft.Xna.Framework.Graphics.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(carTexture, destPos, Microsoft.Xna.Framework.Color.White);
 			// Both trigger icons take their vertical offset from the left trigger's height, so
 			// they share one Y.
-			this.m_xGame.m_xGUIManager.DrawImage(leftTriggerTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, destPos.Y - leftTriggerTexture.Height / 8), Microsoft.Xna.Framework.Graphics.Color.White);
-			this.m_xGame.m_xGUIManager.DrawImage(rightTriggerTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 150 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, destPos.Y - leftTriggerTexture.Height / 8), Microsoft.Xna.Framework.Graphics.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(leftTriggerTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, destPos.Y - leftTriggerTexture.Height / 8), Microsoft.Xna.Framework.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(rightTriggerTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 150 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, destPos.Y - leftTriggerTexture.Height / 8), Microsoft.Xna.Framework.Color.White);
 		}
 
 		/// <summary>
@@ -444,11 +444,11 @@ namespace ObsaRa
 		/// </summary>
 		public override bool StateSpecific()
 		{
-			this.m_xGame.m_xGUIManager.DrawImage(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture, this.GetCenter(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture), Microsoft.Xna.Framework.Graphics.Color.White);
+			this.m_xGame.m_xGUIManager.DrawImage(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture, this.GetCenter(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture), Microsoft.Xna.Framework.Color.White);
 			// The level name comes from the progress data at the selected index, so that list must
 			// hold at least as many entries as there are unlocked levels.
-			this.m_xGame.m_xGUIManager.DrawString(this.m_xGameProgress.GetProgress().m_axLevelData[this.m_iSelectedIndex].sName, new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Center.X, (float)(this.m_xGame.m_xGUIManager.SafeArea.Top + 360 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Center, 1f);
-			this.m_xGame.m_xGUIManager.DrawString("  Total Points " + this.m_xGameProgress.GetPoints().ToString(), new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Left, (float)this.m_xGame.m_xGUIManager.SafeArea.Bottom), Microsoft.Xna.Framework.Graphics.Color.White, Alignment.Bottom, 1f);
+			this.m_xGame.m_xGUIManager.DrawString(this.m_xGameProgress.GetProgress().m_axLevelData[this.m_iSelectedIndex].sName, new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Center.X, (float)(this.m_xGame.m_xGUIManager.SafeArea.Top + 360 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawString("  Total Points " + this.m_xGameProgress.GetPoints().ToString(), new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Left, (float)this.m_xGame.m_xGUIManager.SafeArea.Bottom), Microsoft.Xna.Framework.Color.White, Alignment.Bottom, 1f);
 			this.DrawLevels();
 			this.DrawMedals();
 			this.DrawTime();

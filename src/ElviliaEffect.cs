@@ -240,12 +240,10 @@ namespace ObsaRa
 
         public void Begin()
         {
-            m_xEffect.Begin();
         }
 
         public void End()
         {
-            m_xEffect.End();
 
         }
 
@@ -469,7 +467,7 @@ namespace ObsaRa
         {
             if (m_bCommitChanges)
             {
-                m_xEffect.CommitChanges();
+                m_xEffect.CurrentTechnique.Passes[0].Apply();
                 m_bCommitChanges = false;
             }
         }

@@ -17,7 +17,7 @@ namespace ObsaRa
         {
             // Uses real elapsed time rather than game time, so the count follows actual frames
             // drawn.
-            float fElapsed = (float) xGameTime.ElapsedRealTime.TotalSeconds;
+            float fElapsed = (float) xGameTime.ElapsedGameTime.TotalSeconds;
             m_fFrameCount++;
             m_fTimeSinceLastUpdate += fElapsed;
             // The surplus beyond the interval carries into the next window, so measuring does not

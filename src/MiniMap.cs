@@ -38,13 +38,13 @@ namespace ObsaRa
             m_iHeight = xGraphicsDevice.PresentationParameters.BackBufferHeight / 4;
             // Create a render target with the backbuffer format, but without depth
             m_xRenderTarget = new RenderTarget2D(
-                xGraphicsDevice, m_iWidth, m_iHeight, 1, xGraphicsDevice.PresentationParameters.BackBufferFormat, m_xGame.m_eMultiSampleType, m_xGame.m_iMultiSampleQuality);
+                xGraphicsDevice, m_iWidth, m_iHeight, false, xGraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None, m_xGame.m_eMultiSampleType, RenderTargetUsage.DiscardContents);
 
             m_xVeryBasicEffect = m_xGame.Content.Load<Effect>("VeryBasicEffect");
         }
         public void UpdateMinimap()
         {
-            m_xGame.GraphicsDevice.SetRenderTarget(0, m_xRenderTarget);
+            m_xGame.GraphicsDevice.SetRenderTarget(m_xRenderTarget);
             m_xGame.GraphicsDevice.Clear(Color.Black);
             Vector3 v = m_xGame.m_xRenderManager.m_xCamera.Position;
             // Pulling the camera back along Z to four times its distance shows a wider area with
@@ -54,18 +54,17 @@ namespace ObsaRa
             m_xVeryBasicEffect.Parameters["Projection"].SetValue(m_xGame.m_xRenderManager.m_xBasicEffect.Projection);
             List<PhysicalEntity> axEntities = m_xGame.m_xEntityManager.GetAllPhysicalEntities();
             // Start the technique.
-            m_xVeryBasicEffect.Begin();
 
             // Iterate through each pass in the effect.
             foreach (EffectPass xPass in m_xVeryBasicEffect.CurrentTechnique.Passes)
             {
-                xPass.Begin();
+                xPass.Apply();
                 foreach (var xEntity in axEntities)
                 {
                     {
                         m_xVeryBasicEffect.Parameters["World"].SetValue(Matrix.CreateRotationZ(xEntity.Rotation) * Matrix.CreateTranslation(xEntity.Position.X, xEntity.Position.Y, 0));
                         m_xVeryBasicEffect.Parameters["UserTexture"].SetValue(xEntity.m_xTexture);
-                        m_xVeryBasicEffect.CommitChanges();
+                        xPass.Apply();
 
                         var xPoly = xEntity.m_xRenderPolygon;
                         // Draws each entity's render polygon with its own texture, so
@@ -73,16 +72,14 @@ namespace ObsaRa
                         m_xGame.GraphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, xPoly.m_axVertices, 0, xPoly.m_iVerticesCount, xPoly.m_aiIndices, 0, xEntity.m_iPrimitiveCount);
                     }
                 }
-                xPass.End();
             
             }
             // Indicate efx has been applied.
-            m_xVeryBasicEffect.End();
 
             // The back buffer must be restored before the texture is fetched; in XNA 3.1,
             // GetTexture needs the target unbound.
-            m_xGame.GraphicsDevice.SetRenderTarget(0, null);
-            m_xTexture = (Texture2D)m_xRenderTarget.GetTexture();
+            m_xGame.GraphicsDevice.SetRenderTarget(null);
+            m_xTexture = m_xRenderTarget;
         }
     }
 }

@@ -357,7 +357,7 @@ namespace ObsaRa
 
         public override void Render()
         {
-            m_xGraphicsDeviceManager.GraphicsDevice.Vertices[0].SetSource(m_xVertexData.m_xVertexBuffer, 0, m_xGraphicsDeviceManager.GraphicsDevice.VertexDeclaration.GetVertexStrideSize(0));
+            m_xGraphicsDeviceManager.GraphicsDevice.SetVertexBuffer(m_xVertexData.m_xVertexBuffer);
             m_xGraphicsDeviceManager.GraphicsDevice.Indices = m_xVertexData.m_xIndexBuffer;
             // Draws 4 vertices as 2 triangles from the six indices built in CreateQuad.
             m_xGraphicsDeviceManager.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, 4, 0, 2);

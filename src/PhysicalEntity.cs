@@ -392,7 +392,7 @@ namespace ObsaRa
 		#endregion
 		public override void Render()
 		{
-			m_xGraphicsDeviceManager.GraphicsDevice.Vertices[0].SetSource(m_xVertexBuffer, 0, m_xGraphicsDeviceManager.GraphicsDevice.VertexDeclaration.GetVertexStrideSize(0));
+			m_xGraphicsDeviceManager.GraphicsDevice.SetVertexBuffer(m_xVertexBuffer);
             m_xGraphicsDeviceManager.GraphicsDevice.Indices = m_xIndexBuffer;
             // The vertex count is the total over all merged polygons, which matches the buffer
             // filled in PutTogetherPolygons.
@@ -548,7 +548,7 @@ namespace ObsaRa
 			// New GPU buffers are created on every call, including each texture change.
 			m_xVertexBuffer = new VertexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(VertexPositionNormalTexture), m_xRenderPolygon.m_axVertices.Length, BufferUsage.WriteOnly);
 			m_xVertexBuffer.SetData(m_xRenderPolygon.m_axVertices);
-			m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(short), m_xRenderPolygon.m_aiIndices.Length, BufferUsage.WriteOnly);
+			m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, IndexElementSize.SixteenBits, m_xRenderPolygon.m_aiIndices.Length, BufferUsage.WriteOnly);
 			m_xIndexBuffer.SetData(m_xRenderPolygon.m_aiIndices);
 			m_iPrimitiveCount = m_xRenderPolygon.m_iIndicesCount / 3;	
 		}

@@ -34,7 +34,7 @@ namespace ObsaRa
         /// </summary>
         static void Main(string[] args)
         {
-            using (Game1 game = new Game1())
+            using (Game1 game = args.Length > 0 ? new Game1(args[0]) : new Game1())
             {
                 game.Run();
             }

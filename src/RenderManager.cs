@@ -111,15 +111,13 @@ namespace ObsaRa
 
             // Standard alpha blending, src*a + dst*(1-a). Render relies on this state being set
             // once here.
-            m_xGraphicsDeviceManager.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            m_xGraphicsDeviceManager.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            m_xGraphicsDeviceManager.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
 
-            m_xGraphicsDeviceManager.GraphicsDevice.RenderState.AlphaBlendEnable = true;
 
             
             // This declaration must match the quad buffer and the line and point vertices, which
             // are all VertexPositionNormalTexture.
-            m_xVertexDeclaration = new VertexDeclaration(m_xGraphicsDeviceManager.GraphicsDevice, VertexPositionNormalTexture.VertexElements);
+            m_xVertexDeclaration = VertexPositionNormalTexture.VertexDeclaration;
 
             m_xBasicEffect = new ElviliaEffect();
             m_xBasicEffect.Init(m_xGame);
@@ -188,7 +186,7 @@ namespace ObsaRa
             m_xVertexData.m_xVertexBuffer = new VertexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(VertexPositionNormalTexture), m_xVertexData.m_axVertices.Length, BufferUsage.WriteOnly); //last thing is for XNA only.
             m_xVertexData.m_xVertexBuffer.SetData<VertexPositionNormalTexture>(m_xVertexData.m_axVertices);
             //Create a index buffer
-            m_xVertexData.m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(short), m_xVertexData.m_aiIndices.Length, BufferUsage.WriteOnly);
+            m_xVertexData.m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, IndexElementSize.SixteenBits, m_xVertexData.m_aiIndices.Length, BufferUsage.WriteOnly);
             m_xVertexData.m_xIndexBuffer.SetData<short>(m_xVertexData.m_aiIndices);
         }
 
@@ -276,7 +274,6 @@ namespace ObsaRa
             
             m_xGraphicsDeviceManager.GraphicsDevice.Clear(Color.Black);
             
-            m_xGraphicsDeviceManager.GraphicsDevice.VertexDeclaration = m_xVertexDeclaration;
              
             // x4 players to support split screen.
                        
@@ -379,7 +376,9 @@ namespace ObsaRa
                      //For instance, we can sort by layer as we add them into the vector.
                 foreach (EffectPass pass in m_xBasicEffect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
+                    // The sprite batch of the pane before leaves clamped sampling behind.
+                    m_xGraphicsDeviceManager.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
                     // Tracks whether the quad buffers are bound. Physical entities bind their own
                     // geometry, so the flag is reset to true after each one to force a rebind.
@@ -441,8 +440,7 @@ namespace ObsaRa
 
                                     if (bFirstObject)
                                     {
-                                        m_xGraphicsDeviceManager.GraphicsDevice.Vertices[0].SetSource(m_xVertexData.m_xVertexBuffer, 0,
-                                            m_xGraphicsDeviceManager.GraphicsDevice.VertexDeclaration.GetVertexStrideSize(0));
+                                        m_xGraphicsDeviceManager.GraphicsDevice.SetVertexBuffer(m_xVertexData.m_xVertexBuffer);
                                         m_xGraphicsDeviceManager.GraphicsDevice.Indices = m_xVertexData.m_xIndexBuffer;
 
                                         bFirstObject = false;
@@ -476,13 +474,12 @@ namespace ObsaRa
                     m_xBasicEffect.CommitChanges();
 
 
-                    pass.End();
                 }
 
                 m_xBasicEffect.End();
 
                 //We need to draw it all.
-                m_xGame.m_xSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+                m_xGame.m_xSpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
                 m_xGame.m_xGUIManager.Render();
                 

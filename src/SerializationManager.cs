@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
+using Vector2 = Microsoft.Xna.Framework.Vector2;
 
 using Box2DX.Collision;
 using Box2DX.Common;
