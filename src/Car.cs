@@ -423,6 +423,9 @@ namespace ObsaRa
                 m_xLeftWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), 0.0f);
 
                 m_xRightWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), 0.0f);
+                // The big wheels come along, or their joints fling the car on the next step.
+                m_xRightWheelBig.SetXForm(m_xRightWheel.GetPosition(), 0.0f);
+                m_xLeftWheelBig.SetXForm(m_xLeftWheel.GetPosition(), 0.0f);
             }
         }
 

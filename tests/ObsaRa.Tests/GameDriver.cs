@@ -24,6 +24,8 @@ namespace ObsaRa.Tests
         [DllImport(SDL)] private static extern int SDL_JoystickSetVirtualButton(IntPtr xJoystick, int iButton, byte uValue);
         [DllImport(SDL)] private static extern int SDL_JoystickSetVirtualAxis(IntPtr xJoystick, int iAxis, short iValue);
 
+        private static System.Collections.Generic.List<Game1> s_axFinishedGames = new System.Collections.Generic.List<Game1>();
+
         public Game1 m_xGame;
         private Action<GameDriver> m_xScript;
         private Thread m_xThread;
@@ -91,7 +93,9 @@ namespace ObsaRa.Tests
                     xDriver.m_xThread.Join(10000);
                 }
                 SDL_JoystickDetachVirtual(xDriver.m_iDeviceIndex);
-                xGame.Dispose();
+                // MonoGame's sound and GL contexts can't be stopped and started again in one
+                // process, so a finished game is kept, undisposed, till the process ends.
+                s_axFinishedGames.Add(xGame);
             }
             if (xDriver.m_xFailure != null)
             {
