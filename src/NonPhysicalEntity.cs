@@ -85,7 +85,7 @@ namespace ObsaRa
                 m_fModifier1 = m_fModifier1,
                 m_fModifier2 = m_fModifier2,
                 m_fModifier3 = m_fModifier3,
-                m_iMount = m_xMount == null ? 0 : m_xMount.ID,
+                m_iMount = m_xMount == null ? uint.MaxValue : m_xMount.ID,
                 m_vMountOffset = HelperFunctions.Box2dVector2ToXna(m_vMountOffset)
             };
 

@@ -19,8 +19,11 @@ namespace ObsaRa
         {
             try
             {
-                using (T game = new T())
-                    game.Run();
+                // Disposed only when Run returns: MonoGame DesktopGL deletes a disposed game's GL
+                // context in the next game's loop, after SDL has restarted, and crashes there.
+                T game = new T();
+                game.Run();
+                game.Dispose();
             }
             catch (Exception ex)
             {

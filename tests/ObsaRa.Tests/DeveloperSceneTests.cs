@@ -1,0 +1,131 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace ObsaRa.Tests
+{
+    public class DeveloperSceneTests
+    {
+        private static TestState Scene(GameDriver xDriver)
+        {
+            return (TestState)xDriver.m_xGame.m_xStateManager.CurrentState;
+        }
+
+        [Fact]
+        public void TestStateShowsLekaAndTheCarDrivesWithTheTriggers()
+        {
+            GameDriver.Play("TestState", xDriver =>
+            {
+                xDriver.Frames(60);
+                Car xCar = Scene(xDriver).m_xCars.Single();
+                Assert.True(xDriver.Screenshot().Count(x => x != Color.Black) > 10000);
+                xDriver.SetAxis(GameDriver.Axis.LeftTrigger, 1);
+                xDriver.Frames(45);
+                xDriver.SetAxis(GameDriver.Axis.LeftTrigger, 0);
+                Assert.True(xCar.Velocity.X < -3, "backward: " + xCar.Velocity);
+                xDriver.SetAxis(GameDriver.Axis.RightTrigger, 1);
+                xDriver.Frames(120);
+                Assert.True(xCar.Velocity.X > 3, "forward: " + xCar.Velocity);
+            });
+        }
+
+        [Fact]
+        public void TestStateReloadsOnBackRumblesOnYAndSwitchesAvatarsOnTheDPad()
+        {
+            GameDriver.Play("TestState", xDriver =>
+            {
+                xDriver.Frames(5);
+                Car xFirst = Scene(xDriver).m_xCars[0];
+                xFirst.Position = new Vector2(30, 5);
+                xDriver.Press(GameDriver.Button.Y);
+                xDriver.Press(GameDriver.Button.Back);
+                Car xSecond = Scene(xDriver).m_xCars[0];
+                Assert.NotSame(xFirst, xSecond);
+                xDriver.Frames(60);
+                // Player one drives the first car until the d-pad moves it on to the new one.
+                xDriver.Press(GameDriver.Button.DPadRight);
+                Vector2 vFirst = xFirst.Position;
+                Vector2 vSecond = xSecond.Position;
+                xDriver.SetAxis(GameDriver.Axis.RightTrigger, 1);
+                xDriver.Frames(90);
+                Assert.True(xSecond.Position.X > vSecond.X + 3);
+                Assert.InRange(xFirst.Position.X, vFirst.X - 0.5f, vFirst.X + 0.5f);
+            });
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(4)]
+        public void TestStateSplitsTheScreenIntoOnePanePerPlayer(int iPlayers)
+        {
+            GameDriver.Play("TestState", xDriver =>
+            {
+                xDriver.Frames(30);
+                Assert.Equal(iPlayers, Scene(xDriver).m_xCars.Length);
+                xDriver.Screenshot();
+                // The panes are a pixel apart: the gap stays black, each pane shows its car.
+                Assert.False(GameThread.Lit(xDriver, 0, 360, 1280, 361));
+                int iColumns = iPlayers == 4 ? 2 : 1;
+                Assert.False(iColumns == 2 && GameThread.Lit(xDriver, 640, 0, 641, 720));
+                for (int i = 0; i < iPlayers; i++)
+                {
+                    int iLeft = (i % iColumns) * 641, iTop = (i / iColumns) * 361;
+                    Assert.True(GameThread.Lit(xDriver, iLeft, iTop, iLeft + 1280 / iColumns - 1, iTop + 359), "pane " + i);
+                }
+            }, xGame => xGame.m_xOptions.NumberOfPlayers = iPlayers);
+        }
+
+        [Fact]
+        public void AShakeMovesTheCameraAndItSettlesBack()
+        {
+            Camera xCamera = new Camera();
+            xCamera.Position = new Vector3(2, 3, 40);
+            xCamera.LookAt = new Vector3(2, 3, 0);
+            Matrix mView = xCamera.View;
+            xCamera.Shake(100, new Vector2(3, 3), new Vector2(15, 15));
+            xCamera.Update(16);
+            Assert.NotEqual(mView, xCamera.View);
+            xCamera.Update(80);
+            Assert.NotEqual(mView, xCamera.View);
+            xCamera.Update(16);
+            Assert.Equal(mView, xCamera.View);
+        }
+
+        [Fact]
+        public void AI_TestStateReplaysTheChainMovingOverTheGround()
+        {
+            GameDriver.Play("AI_TestState", xDriver =>
+            {
+                // The camera looks at the chain's fourth body, 15 units out; the ground's top is
+                // a unit, 58 pixels, below.
+                Camera xCamera = xDriver.m_xGame.m_xRenderManager.m_xCamera;
+                Vector3 vStart = xCamera.LookAt;
+                xDriver.Screenshot();
+                Assert.True(GameThread.Lit(xDriver, 639, 359, 641, 361), "the chain");
+                Assert.True(GameThread.Lit(xDriver, 0, 425, 1280, 470), "the ground");
+                xDriver.Frames(120);
+                Assert.True((xCamera.LookAt - vStart).Length() > 0.1f);
+                Assert.InRange(xCamera.LookAt.Y, -1.0f, 5.0f);
+            });
+        }
+
+        [Fact]
+        public void CrabStateRunsAndACrabsArmsFollowTheSticks()
+        {
+            GameThread.Play("CrabState", (xDriver, xGameThread) =>
+            {
+                Game1 xGame = xDriver.m_xGame;
+                Assert.Equal("CrabState", xDriver.CurrentState);
+                Crab xCrab = null;
+                xGameThread.Run(xDriver, () => xCrab = xGame.m_xEntityManager.CreateEntity<Crab>());
+                xDriver.Screenshot();
+                Assert.True(GameThread.Lit(xDriver, 638, 358, 642, 362), "the crab's body");
+                // Player one joins by default, on the only avatar; the arms were made just after it.
+                xGame.m_xPlayerManager.Input(0, InputEvents.CONTROLLER_LEFT_STICK, new Vector2(1, 0));
+                xGame.m_xPlayerManager.Input(0, InputEvents.CONTROLLER_RIGHT_STICK, new Vector2(-1, -1));
+                Assert.Equal(MathHelper.PiOver2, xGame.m_xEntityManager.Get(xCrab.ID + 1).Rotation, 4);
+                Assert.Equal(-3 * MathHelper.PiOver4, xGame.m_xEntityManager.Get(xCrab.ID + 2).Rotation, 4);
+            });
+        }
+    }
+}
