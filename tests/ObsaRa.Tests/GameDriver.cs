@@ -179,6 +179,11 @@ namespace ObsaRa.Tests
         /// </summary>
         public void SetAxis(Axis eAxis, float fValue)
         {
+            // SDL reads a trigger over the axis' whole range, so a raw 0 would be half pressed.
+            if (eAxis >= Axis.LeftTrigger)
+            {
+                fValue = fValue * 2 - 1;
+            }
             SDL_JoystickSetVirtualAxis(m_xJoystick, (int)eAxis, (short)(fValue * 32767));
         }
 
