@@ -105,7 +105,9 @@ namespace ObsaRa.Tests
                 Assert.True(GameThread.Lit(xDriver, 0, 425, 1280, 470), "the ground");
                 xDriver.Frames(120);
                 Assert.True((xCamera.LookAt - vStart).Length() > 0.1f);
-                Assert.InRange(xCamera.LookAt.Y, -1.0f, 5.0f);
+                // Over the ground's top, and no higher than the fourth body stands with the last
+                // three bodies upright on the ground (6.5), with a unit to spare for a hop.
+                Assert.InRange(xCamera.LookAt.Y, -1.0f, 7.5f);
             });
         }
 
