@@ -112,9 +112,10 @@ namespace ObsaRa
             {
                 StorageContainer xContainer = m_xDevice.OpenContainer("Exhaust");
                 string filename = Path.Combine(xContainer.Path, "Progress.sav");
+                FileStream xStream = null;
                 try
                 {
-                    FileStream xStream = File.Open(filename, FileMode.Open, FileAccess.Read);
+                    xStream = File.Open(filename, FileMode.Open, FileAccess.Read);
                     XmlSerializer xReader = new XmlSerializer(typeof(Progress));
                     m_xProgress = (Progress)xReader.Deserialize(xStream);
                     xStream.Close();
@@ -126,6 +127,11 @@ namespace ObsaRa
                 }
                 catch (Exception)
                 {
+                    // Close the stream a failed read left open, so the fresh progress can be saved.
+                    if (xStream != null)
+                    {
+                        xStream.Close();
+                    }
                     bFailedToLoad = true;
                 }
 

@@ -81,6 +81,22 @@ namespace ObsaRa.Tests
         }
 
         [Fact]
+        public void AnUnreadableSaveStartsTheGameWithFreshProgress()
+        {
+            GameDriver.ClearSaves();
+            Directory.CreateDirectory(GameDriver.SaveFolder);
+            File.WriteAllText(Path.Combine(GameDriver.SaveFolder, "Progress.sav"), "not xml at all");
+            GameDriver.Play(null, xDriver =>
+            {
+                Assert.Equal("MainMenuState", xDriver.CurrentState);
+                GameProgress.Progress xProgress = xDriver.m_xGame.m_xGameProgress.m_xProgress;
+                Assert.Equal(6, xProgress.m_axProgressLevelData.Count);
+                Assert.DoesNotContain(xProgress.m_axProgressLevelData, xLevel => xLevel.bHasClearedLevel);
+                Assert.Equal(6, ReadSave().m_axProgressLevelData.Count);
+            });
+        }
+
+        [Fact]
         public void BestTimeAndPointsFollowTheMedalsAndUnlockTheLastLevel()
         {
             GameDriver.ClearSaves();
