@@ -141,8 +141,7 @@ namespace ObsaRa
             float[,] bestwho = new float[HIDDEN_NEURONS + 1, OUTPUT_NEURONS];
             bestwih = (float[,])wih.Clone();
             bestwho = (float[,])who.Clone();
-            // The baseline is scored on the last body's X. The loop below scores on body 1, so the
-            // two scores measure different bodies.
+            // Every run is scored on the last body's X, the end of the chain.
             float lastScore = m_axEntities[NUM_OF_BODIES - 1].Position.X;
             for (int n = 0; n < 10; n++)
             {
@@ -151,9 +150,9 @@ namespace ObsaRa
                 SetUpJoints();
                 AssignRandomWeights();
                 Simulate();
-                if (lastScore < m_axEntities[1].Position.X)
+                if (lastScore < m_axEntities[NUM_OF_BODIES - 1].Position.X)
                 {
-                    lastScore = m_axEntities[1].Position.X;
+                    lastScore = m_axEntities[NUM_OF_BODIES - 1].Position.X;
                     bestwih = (float[,])wih.Clone();
                     bestwho = (float[,])who.Clone();
                 }

@@ -416,13 +416,13 @@ namespace ObsaRa
             get{ return HelperFunctions.Box2dVector2ToXna( m_xVehicle.GetPosition() ); }
             set
             {
-                // Position is set with angle 0; only the body and the two small wheels move, and
-                // all three are placed on the same point.
+                // Position is set with angle 0; the two small wheels keep their offsets from the
+                // body, as they were built.
                 m_xVehicle.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), 0.0f);
 
-                m_xLeftWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), 0.0f);
+                m_xLeftWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value) + m_vLeftWheelPosition, 0.0f);
 
-                m_xRightWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), 0.0f);
+                m_xRightWheel.SetXForm(HelperFunctions.XnaVector2ToBox2d(value) + m_vRightWheelPosition, 0.0f);
                 // The big wheels come along, or their joints fling the car on the next step.
                 m_xRightWheelBig.SetXForm(m_xRightWheel.GetPosition(), 0.0f);
                 m_xLeftWheelBig.SetXForm(m_xLeftWheel.GetPosition(), 0.0f);

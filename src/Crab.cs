@@ -49,15 +49,14 @@ namespace ObsaRa
             poly1.Friction = 1.0f;
             poly1.Restitution = 0.0f;
             BodyDef bd2 = new BodyDef();
-            // Arm centre at -3.5: its anchor at +2.25 local lands at -1.25, but the body anchor at
-            // -0.5 lands elsewhere, so the joint pulls the pieces together on the first step.
-            bd2.Position = new Box2DX.Common.Vector2(-3.5f, 0);
+            // Arm centre at -2.75: its anchor at +2.25 local lands at -0.5, on the body anchor.
+            bd2.Position = new Box2DX.Common.Vector2(-2.75f, 0);
             Body body2 = m_xGame.m_xEntityManager.CreateBox2DBody(bd2);
             body2.CreateShape(poly1);
             body2.SetMassFromShapes();
             m_xLeftArm.Body = body2;
 
-            bd2.Position = new Box2DX.Common.Vector2(3.5f, 0);
+            bd2.Position = new Box2DX.Common.Vector2(2.75f, 0);
             body2 = m_xGame.m_xEntityManager.CreateBox2DBody(bd2);
             body2.CreateShape(poly1);
             body2.SetMassFromShapes();

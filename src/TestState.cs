@@ -23,8 +23,8 @@ namespace ObsaRa
         private MyContactListener m_xContactListener = new MyContactListener();
 
 		/// <summary>
-		/// Also runs again on Back, which loads the level and creates new cars and cameras without
-		/// deleting the previous ones.
+		/// Also runs again on Back, after End and a cleared entity manager have freed the previous
+		/// level, cars and cameras.
 		/// </summary>
 		public override bool Begin()
 		{
@@ -36,6 +36,7 @@ namespace ObsaRa
             m_xContactListener.Init(m_xGame);
 
             m_xEntityManager = m_xGame.m_xEntityManager;
+            m_xEntityManager.m_xB2World.SetContactListener(m_xContactListener);
             // The car and camera arrays are sized by the current player count. End and
             // StateSpecific loop over the same count, so it must not change while this state is
             // active.
@@ -147,6 +148,8 @@ namespace ObsaRa
                 }
                 case(InputEvents.ON_BUTTON_BACK_DOWN):
                 {
+                    End();
+                    m_xEntityManager.Clear();
                     Begin();
                     break;
                 }
@@ -170,8 +173,7 @@ namespace ObsaRa
                 }
             }
 
-            // The contact listener is installed on each handled button event, not in Begin, so
-            // crash shake only starts after the first handled press.
+            // The contact listener is installed in Begin, and again on each handled button event.
             m_xEntityManager.m_xB2World.SetContactListener(m_xContactListener);
 
             return true;

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -35,22 +36,26 @@ namespace ObsaRa.Tests
             GameDriver.Play("TestState", xDriver =>
             {
                 xDriver.Frames(5);
+                EntityManager xEntities = xDriver.m_xGame.m_xEntityManager;
+                int iEntities = xEntities.GetEntitiesToRender().Count;
                 Car xFirst = Scene(xDriver).m_xCars[0];
-                xFirst.Position = new Vector2(30, 5);
                 xDriver.Press(GameDriver.Button.Y);
                 xDriver.Press(GameDriver.Button.Back);
-                Car xSecond = Scene(xDriver).m_xCars[0];
-                Assert.NotSame(xFirst, xSecond);
+                // The reload frees the level and cars it replaces.
+                Assert.NotSame(xFirst, Scene(xDriver).m_xCars[0]);
+                Assert.DoesNotContain(xFirst, xEntities.GetEntitiesToRender());
+                Assert.Equal(iEntities, xEntities.GetEntitiesToRender().Count);
                 xDriver.Frames(60);
-                // Player one drives the first car until the d-pad moves it on to the new one.
+                // Player one drives the first car until the d-pad moves it on to the second.
                 xDriver.Press(GameDriver.Button.DPadRight);
-                Vector2 vFirst = xFirst.Position;
-                Vector2 vSecond = xSecond.Position;
+                Car[] axCars = Scene(xDriver).m_xCars;
+                Vector2 vFirst = axCars[0].Position;
+                Vector2 vSecond = axCars[1].Position;
                 xDriver.SetAxis(GameDriver.Axis.RightTrigger, 1);
                 xDriver.Frames(90);
-                Assert.True(xSecond.Position.X > vSecond.X + 3);
-                Assert.InRange(xFirst.Position.X, vFirst.X - 0.5f, vFirst.X + 0.5f);
-            });
+                Assert.True(axCars[1].Position.X > vSecond.X + 3);
+                Assert.InRange(axCars[0].Position.X, vFirst.X - 0.5f, vFirst.X + 0.5f);
+            }, xGame => xGame.m_xOptions.NumberOfPlayers = 2);
         }
 
         [Theory]
@@ -108,6 +113,38 @@ namespace ObsaRa.Tests
                 // Over the ground's top, and no higher than the fourth body stands with the last
                 // three bodies upright on the ground (6.5), with a unit to spare for a hop.
                 Assert.InRange(xCamera.LookAt.Y, -1.0f, 7.5f);
+            });
+        }
+
+        /// <summary>
+        /// Weights of -0.5 for the baseline run, which curls the chain back, and of 0 for the ten
+        /// trials after it, which leave the chain lying still.
+        /// </summary>
+        private class BaselineCurlsTheChain : System.Random
+        {
+            private int m_iCalls;
+
+            public override double NextDouble()
+            {
+                return m_iCalls++ < 16 * 120 + 121 * 5 ? 0.0 : 0.5;
+            }
+        }
+
+        [Fact]
+        public void AI_TestStateKeepsTheWeightsThatTakeTheChainsEndFurthest()
+        {
+            GameThread.Play("AI_TestState", (xDriver, xGameThread) =>
+            {
+                State xState = xDriver.m_xGame.m_xStateManager.CurrentState;
+                BindingFlags eFlags = BindingFlags.NonPublic | BindingFlags.Instance;
+                xGameThread.Run(xDriver, () =>
+                {
+                    typeof(AI_TestState).GetMethod("DestroyBodies", eFlags).Invoke(xState, null);
+                    typeof(AI_TestState).GetField("m_xRandom", eFlags).SetValue(xState, new BaselineCurlsTheChain());
+                    typeof(AI_TestState).GetMethod("Train", eFlags).Invoke(xState, null);
+                });
+                float[,] afWeights = (float[,])typeof(AI_TestState).GetField("wih", eFlags).GetValue(xState);
+                Assert.Equal(0.0f, afWeights[0, 0]);
             });
         }
 

@@ -53,6 +53,9 @@ namespace ObsaRa.Tests
                     CreateGround(xEntities);
                     xCar = xEntities.CreateEntity<Car>();
                     xCar.Position = new Vector2(0, 6);
+                    // The wheels keep their places under the body, so no joint jerks them back.
+                    Body xLeftWheel = (Body)typeof(Car).GetField("m_xLeftWheel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(xCar);
+                    Assert.Equal(new Vector2(-2, 5), HelperFunctions.Box2dVector2ToXna(xLeftWheel.GetPosition()));
                 });
                 xDriver.Frames(25);
                 Assert.True(xCar.Position.Y < 5.5f, "y " + xCar.Position.Y);
