@@ -76,7 +76,8 @@ namespace ObsaRa
         {
             m_xGame = xGame;
 
-            m_xEffect = m_xGame.Content.Load<Effect>("Shader0");
+            // A clone of its own, so the content manager's shared effect is left to it.
+            m_xEffect = m_xGame.Content.Load<Effect>("Shader0").Clone();
             m_xEffect.CurrentTechnique = m_xEffect.Techniques["TransformAndTexture"];
 
             // Pushes the current backing values once, so the shader has defaults even for
@@ -116,12 +117,13 @@ namespace ObsaRa
         }
 
         /// <summary>
-        /// The finalizer runs on the GC thread at an unpredictable time, so the effect's lifetime
-        /// is tied to this wrapper being collected.
+        /// The finalizer runs on the GC thread at an unpredictable time, so the lifetime of the
+        /// wrapper's own clone is tied to this wrapper being collected; without Init there is none.
         /// </summary>
         ~ElviliaEffect()
         {
-            m_xEffect.Dispose();
+            if (m_xEffect != null)
+                m_xEffect.Dispose();
         }
 
         public Matrix Projection
@@ -232,6 +234,10 @@ namespace ObsaRa
                     {
                         UnSetFlag(Flag.NORMAL_MAP);
                     }
+                }
+                else
+                {
+                    UnSetFlag(Flag.NORMAL_MAP);
                 }
 
                 m_bCommitChanges = true;

@@ -34,6 +34,19 @@ namespace ObsaRa.Tests
         }
 
         [Fact]
+        public void ACollectedEffectWrapperLeavesShader0Whole()
+        {
+            GameThread.Play("CrabState", (xDriver, xGameThread) =>
+            {
+                // Two wrappers left to be collected: one that ran Init and one that never did.
+                xGameThread.Run(xDriver, () => new ElviliaEffect[] { new ElviliaEffect(), new ElviliaEffect() }[0].Init(xDriver.m_xGame));
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Assert.False(xDriver.m_xGame.Content.Load<Effect>("Shader0").IsDisposed);
+            });
+        }
+
+        [Fact]
         public void APhysicalEntityShowsItsTextureColourThroughShader0()
         {
             GameThread.Play("CrabState", (xDriver, xGameThread) =>
