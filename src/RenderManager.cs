@@ -87,12 +87,16 @@ namespace ObsaRa
                 m_axQuadViewports[i].Width = m_axQuadViewports[i].Width / 2;
             }
 
-            // The offset is the half size plus one, so a one-pixel gap separates the panes. On an
-            // odd dimension the last pixel row or column is left uncovered.
+            // The offset is the half size plus one, so a one-pixel gap separates the panes. The
+            // right and bottom panes then take what is left, up to the back buffer's edge.
             m_axQuadViewports[1].X = m_axQuadViewports[1].Width + 1;
             m_axQuadViewports[2].Y = m_axQuadViewports[2].Height + 1;
             m_axQuadViewports[3].X = m_axQuadViewports[3].Width + 1;
             m_axQuadViewports[3].Y = m_axQuadViewports[3].Height + 1;
+            m_axQuadViewports[1].Width = m_xDefaultViewport.Width - m_axQuadViewports[1].X;
+            m_axQuadViewports[2].Height = m_xDefaultViewport.Height - m_axQuadViewports[2].Y;
+            m_axQuadViewports[3].Width = m_xDefaultViewport.Width - m_axQuadViewports[3].X;
+            m_axQuadViewports[3].Height = m_xDefaultViewport.Height - m_axQuadViewports[3].Y;
 
             for(int i = 0; i < 2; i++)
             {
@@ -102,6 +106,7 @@ namespace ObsaRa
             }
 
             m_axSplitViewports[1].Y = m_axSplitViewports[1].Height + 1;
+            m_axSplitViewports[1].Height = m_xDefaultViewport.Height - m_axSplitViewports[1].Y;
 
             //Half screen projection for splitscreen.
             m_mHalfProjection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), m_xDefaultViewport.Width / (m_xDefaultViewport.Height / 2.0f), 1f, 100000f);

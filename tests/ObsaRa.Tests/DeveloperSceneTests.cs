@@ -72,6 +72,9 @@ namespace ObsaRa.Tests
                     int iLeft = (i % iColumns) * 641, iTop = (i / iColumns) * 361;
                     Assert.True(GameThread.Lit(xDriver, iLeft, iTop, iLeft + 1280 / iColumns - 1, iTop + 359), "pane " + i);
                 }
+                // The last pane set ends at the back buffer's edge, not a pixel past it.
+                Rectangle xLast = xDriver.GraphicsDevice.Viewport.Bounds;
+                Assert.Equal(new Point(1280, 720), new Point(xLast.Right, xLast.Bottom));
             }, xGame => xGame.m_xOptions.NumberOfPlayers = iPlayers);
         }
 
