@@ -39,8 +39,8 @@ namespace ObsaRa
         {
             for (int i = 0; i < m_axCameras.Count; i++)
             {
-                // Passes only the millisecond component of the elapsed time, 0..999.
-                m_axCameras[i].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                // Passes the whole elapsed time in whole milliseconds, seconds included.
+                m_axCameras[i].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
             }
         }
     }

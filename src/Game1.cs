@@ -116,7 +116,7 @@ namespace ObsaRa
             m_xInputManager.Update();
             m_xAudioEngine.Update();
             m_xStateManager.Update();
-            m_xEntityManager.Update(gameTime.ElapsedGameTime.Milliseconds);
+            m_xEntityManager.Update((int)gameTime.ElapsedGameTime.TotalMilliseconds);
             m_xCameraManager.Update();
             base.Update(gameTime);
         }

@@ -282,7 +282,7 @@ namespace ObsaRa
              
             // x4 players to support split screen.
                        
-              m_xBasicEffect.Time += m_xGame.GameTimer.ElapsedGameTime.Milliseconds;
+              m_xBasicEffect.Time += (int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds;
 
             // With no player cameras, one pass is still made using the default camera.
             int iTotNumPlayers = m_iActivePlayerCameras;
@@ -295,7 +295,7 @@ namespace ObsaRa
 
                 if (m_iActivePlayerCameras == 0)
                 {
-                    m_xCamera.Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_xCamera.Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_xCamera.View;
                     m_xBasicEffect.Projection = m_mProjection;
@@ -303,14 +303,14 @@ namespace ObsaRa
                 }
                 else if (m_iActivePlayerCameras == 1)
                 {
-                    m_axCameras[0].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[0].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[0].View;
                     m_xBasicEffect.Projection = m_mProjection;
                 }
                 else if (m_iActivePlayerCameras == 2)
                 {
-                    m_axCameras[a].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[a].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[a].View;
                     m_xBasicEffect.Projection = m_mHalfProjection;
@@ -319,7 +319,7 @@ namespace ObsaRa
                 }
                 else if (m_iActivePlayerCameras == 3 || m_iActivePlayerCameras == 4)
                 {
-                    m_axCameras[a].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[a].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[a].View;
                     m_xBasicEffect.Projection = m_mProjection;
