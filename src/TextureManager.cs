@@ -24,11 +24,11 @@ namespace ObsaRa
             Texture a_Texture = new Texture();
             a_Texture.ID = m_uiIDCounter;
             a_Texture.Name = sName;
-            m_axTextures.Add(a_Texture);
             // Dictionary.Add throws on a duplicate name, so each name can be created only once.
-            // The id counter is not advanced in that case.
+            // The id counter is not advanced and the list is left unchanged in that case.
             m_msxTextures.Add(sName, a_Texture);
             m_muixTextures.Add(m_uiIDCounter, a_Texture);
+            m_axTextures.Add(a_Texture);
             m_uiIDCounter++;
             return a_Texture;
         }
@@ -39,15 +39,15 @@ namespace ObsaRa
         }
 
         /// <summary>
-        /// An unknown name returns the texture with id 0. If none exists, this throws
-        /// KeyNotFoundException.
+        /// A null or empty name returns null. An unknown name returns the texture with id 0. If
+        /// none exists, this throws KeyNotFoundException.
         /// </summary>
         public Texture GetTexture(string sName)
         {
+            if (String.IsNullOrEmpty(sName))
+                return null;
             if (m_msxTextures.ContainsKey(sName))
             {
-                if (String.IsNullOrEmpty(sName))
-                    return null;
                 return m_msxTextures[sName];
             }
             else
