@@ -336,12 +336,23 @@ namespace ObsaRa
                 m_xProgress.iCarSkin = m_xGame.m_iCarSkin;
                 StorageContainer xContainer = m_xDevice.OpenContainer("Exhaust");
                 string filename = Path.Combine(xContainer.Path, "Progress.sav");
-                // FileMode.Create truncates any existing save before writing.
-                FileStream xStream = File.Open(filename, FileMode.Create);
-                XmlSerializer xWriter = new XmlSerializer(typeof(Progress));
-                xWriter.Serialize(xStream, m_xProgress);
-                xStream.Close();
-                xContainer.Dispose();
+                FileStream xStream = null;
+                try
+                {
+                    // FileMode.Create truncates any existing save before writing.
+                    xStream = File.Open(filename, FileMode.Create);
+                    XmlSerializer xWriter = new XmlSerializer(typeof(Progress));
+                    xWriter.Serialize(xStream, m_xProgress);
+                }
+                finally
+                {
+                    // A failed write still releases the file and the container.
+                    if (xStream != null)
+                    {
+                        xStream.Close();
+                    }
+                    xContainer.Dispose();
+                }
             }
         }
 
