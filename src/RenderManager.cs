@@ -87,12 +87,16 @@ namespace ObsaRa
                 m_axQuadViewports[i].Width = m_axQuadViewports[i].Width / 2;
             }
 
-            // The offset is the half size plus one, so a one-pixel gap separates the panes. On an
-            // odd dimension the last pixel row or column is left uncovered.
+            // The offset is the half size plus one, so a one-pixel gap separates the panes. The
+            // right and bottom panes then take what is left, up to the back buffer's edge.
             m_axQuadViewports[1].X = m_axQuadViewports[1].Width + 1;
             m_axQuadViewports[2].Y = m_axQuadViewports[2].Height + 1;
             m_axQuadViewports[3].X = m_axQuadViewports[3].Width + 1;
             m_axQuadViewports[3].Y = m_axQuadViewports[3].Height + 1;
+            m_axQuadViewports[1].Width = m_xDefaultViewport.Width - m_axQuadViewports[1].X;
+            m_axQuadViewports[2].Height = m_xDefaultViewport.Height - m_axQuadViewports[2].Y;
+            m_axQuadViewports[3].Width = m_xDefaultViewport.Width - m_axQuadViewports[3].X;
+            m_axQuadViewports[3].Height = m_xDefaultViewport.Height - m_axQuadViewports[3].Y;
 
             for(int i = 0; i < 2; i++)
             {
@@ -102,6 +106,7 @@ namespace ObsaRa
             }
 
             m_axSplitViewports[1].Y = m_axSplitViewports[1].Height + 1;
+            m_axSplitViewports[1].Height = m_xDefaultViewport.Height - m_axSplitViewports[1].Y;
 
             //Half screen projection for splitscreen.
             m_mHalfProjection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), m_xDefaultViewport.Width / (m_xDefaultViewport.Height / 2.0f), 1f, 100000f);
@@ -277,7 +282,7 @@ namespace ObsaRa
              
             // x4 players to support split screen.
                        
-              m_xBasicEffect.Time += m_xGame.GameTimer.ElapsedGameTime.Milliseconds;
+              m_xBasicEffect.Time += (int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds;
 
             // With no player cameras, one pass is still made using the default camera.
             int iTotNumPlayers = m_iActivePlayerCameras;
@@ -290,7 +295,7 @@ namespace ObsaRa
 
                 if (m_iActivePlayerCameras == 0)
                 {
-                    m_xCamera.Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_xCamera.Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_xCamera.View;
                     m_xBasicEffect.Projection = m_mProjection;
@@ -298,14 +303,14 @@ namespace ObsaRa
                 }
                 else if (m_iActivePlayerCameras == 1)
                 {
-                    m_axCameras[0].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[0].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[0].View;
                     m_xBasicEffect.Projection = m_mProjection;
                 }
                 else if (m_iActivePlayerCameras == 2)
                 {
-                    m_axCameras[a].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[a].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[a].View;
                     m_xBasicEffect.Projection = m_mHalfProjection;
@@ -314,7 +319,7 @@ namespace ObsaRa
                 }
                 else if (m_iActivePlayerCameras == 3 || m_iActivePlayerCameras == 4)
                 {
-                    m_axCameras[a].Update(m_xGame.GameTimer.ElapsedGameTime.Milliseconds);
+                    m_axCameras[a].Update((int)m_xGame.GameTimer.ElapsedGameTime.TotalMilliseconds);
 
                     m_xBasicEffect.View = m_axCameras[a].View;
                     m_xBasicEffect.Projection = m_mProjection;
