@@ -158,6 +158,7 @@ namespace ObsaRa
                     xPriJointSave.m_fLowerTranslation = xDef.LowerTranslation;
                     xPriJointSave.m_fMaxMotorForce = xDef.MaxMotorForce;
                     xPriJointSave.m_fMotorSpeed = xDef.MotorSpeed;
+                    xPriJointSave.m_fReferenceAngle = xDef.ReferenceAngle;
                     xPriJointSave.m_fUpperTranslation = xDef.UpperTranslation;
                 xPriJointSave.m_vAxis = HelperFunctions.Box2dVector2ToXna(xDef.LocalAxis1);
                     xPriJointSave.m_iBodyID1 = xPE1.ID;
@@ -443,9 +444,6 @@ namespace ObsaRa
                     xRet.TextureID = 0;
                 }
             }
-            // This overwrites the fresh ID in the fallback branch with the saved one, while the
-            // map still holds the fresh key.
-            xRet.ID = xSaveData.m_iID;
             xRet.Name = xSaveData.m_sName;
             xRet.Layer = xSaveData.m_uiLayer;
             xRet.Enable = xSaveData.m_bRender;

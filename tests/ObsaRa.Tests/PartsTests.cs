@@ -155,6 +155,7 @@ namespace ObsaRa.Tests
                 xDistance.Initialize(xA.Body, xC.Body, new Box2DX.Common.Vector2(-3, 2), new Box2DX.Common.Vector2(0, -5));
                 PrismaticJointDef xPrismatic = new PrismaticJointDef();
                 xPrismatic.Initialize(xC.Body, xB.Body, new Box2DX.Common.Vector2(3, 2), new Box2DX.Common.Vector2(0, 1));
+                xPrismatic.ReferenceAngle = 0.5f;
                 foreach (JointDef xDef in new JointDef[] { xRevolute, xDistance, xPrismatic })
                 {
                     xEntityManager.m_xB2World.CreateJoint(xDef).UserData = xDef;
@@ -177,6 +178,9 @@ namespace ObsaRa.Tests
                     xEntityManager.CreateEntity(xBody);
                 }
                 xEntityManager.CreateEntity(xSignData);
+                // The saved ID is taken now, so the copy is kept under a fresh one.
+                NonPhysicalEntity xSignCopy = xEntityManager.CreateEntity(xSignData);
+                Assert.Same(xSignCopy, xEntityManager.Get(xSignCopy.ID));
                 xEntityManager.CreateJoints(xJoints);
                 xEffect.SetLightSaveData(xLights);
 
@@ -188,7 +192,7 @@ namespace ObsaRa.Tests
                 JointSaveData xJointsAgain = xEntityManager.GetJointSaveData();
                 Assert.Equal((xA.ID, xB.ID), xJointsAgain.m_axRevoluteJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
                 Assert.Equal((xA.ID, xC.ID), xJointsAgain.m_axDistanceJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
-                Assert.Equal((xC.ID, xB.ID), xJointsAgain.m_axPrismaticJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
+                Assert.Equal((xC.ID, xB.ID, 0.5f), xJointsAgain.m_axPrismaticJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2, x.m_fReferenceAngle)).Single());
                 PointLight xLightAgain = xEffect.m_axPointLights.Single();
                 Assert.Equal((int)xA.ID, xLightAgain.SaveData.m_iOwnerID);
                 Assert.Equal(new Vector3(-3, 3, 2), xLightAgain.Position);
