@@ -198,14 +198,15 @@ namespace ObsaRa
         }
 
         /// <summary>
-        /// The fraction is whole hundredths, cut off rather than rounded. For 75.456 this gives
+        /// The time is read to a float's seven significant digits, so 65.07 keeps its 7 hundredths;
+        /// the fraction is whole hundredths, cut off rather than rounded. For 75.456 this gives
         /// "1:15:45". Minutes wrap at 60, so hours are dropped.
         /// </summary>
         public static string ConvertTimeToString(float fTime)
         {
-            int iSeconds = (int) fTime;
+            int iSeconds = (int) (decimal)fTime;
             float fSeconds = (float)iSeconds;
-            int iThousands = (int) ((fTime - fSeconds) * 100);
+            int iThousands = (int) (((decimal)fTime - (decimal)fSeconds) * 100);
 
             string sTempThousands = iThousands.ToString();
             if(iThousands < 10 )
@@ -224,9 +225,9 @@ namespace ObsaRa
         /// </summary>
         public static List<string> ConvertTimeToStringArray(float fTime)
         {
-            int iSeconds = (int)fTime;
+            int iSeconds = (int)(decimal)fTime;
             float fSeconds = (float)iSeconds;
-            int iThousands = (int)((fTime - fSeconds) * 100);
+            int iThousands = (int)(((decimal)fTime - (decimal)fSeconds) * 100);
 
             string sTempThousands = iThousands.ToString();
             if (iThousands < 10)
@@ -420,7 +421,7 @@ namespace ObsaRa
 
             int i = (iStartIndex + 1) % avVertices.Count;
             // step 2. start the loop
-            while (avVertices.Count > 2 && i != iStartIndex)
+            while (avVertices.Count > 2 && i != iStartIndex % avVertices.Count)
             {
 
                 List<Vector2> avPolysToCheck = new List<Vector2>();
@@ -558,7 +559,7 @@ namespace ObsaRa
         /// </summary>
         public static float Modulus(float fA, float fB)
         {
-            if (fA > 0)
+            if (fA >= 0)
             {
                 if (fA >= fB)
                     return Modulus(fA - fB, fB);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Box2DX.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -253,6 +254,13 @@ namespace ObsaRa.Tests
             Assert.True(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(0.5f, 3.5f)));
             Assert.True(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(3.5f, 0.5f)));
             Assert.False(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(2.5f, 2.5f)));
+            // A point on an edge leaves three vertices in a line, where no piece starts.
+            List<Vector2> avSquare = new List<Vector2> { new Vector2(0, 0), new Vector2(0, 2), new Vector2(2, 2), new Vector2(2, 0), new Vector2(1, 0) };
+            Task<List<List<Vector2>>> xSplit = Task.Run(() => HelperFunctions.SplitConcavePolygon(avSquare));
+            Assert.True(xSplit.Wait(10000), "the split never ends");
+            Assert.Equal(4, xSplit.Result.Single().Count);
+            Assert.Equal(2.0f, HelperFunctions.Modulus(-4, 3));
+            Assert.Equal(0.0f, HelperFunctions.Modulus(6, 3));
 
             Vector2 vA = new Vector2(0, 0), vB = new Vector2(0, 4), vC = new Vector2(4, 0);
             Assert.True(HelperFunctions.IsPointInTriangle(vA, vB, vC, new Vector2(1, 1)));
