@@ -286,9 +286,9 @@ namespace ObsaRa
             {
                 Vector2 vPoint = new Vector2(m_xVertexData.m_axVertices[i].Position.X, m_xVertexData.m_axVertices[i].Position.Y);
 
-                vPoint = HelperFunctions.RotatePoint(vPoint, Rotation);
                 vPoint.X *= Size.X;
                 vPoint.Y *= Size.Y;
+                vPoint = HelperFunctions.RotatePoint(vPoint, Rotation);
                 vPoint += Position;
 
                 axVertices.Add(vPoint);
@@ -303,8 +303,8 @@ namespace ObsaRa
             return axVertices;
         }
         /// <summary>
-        /// Rotates the unit corners, takes their bounds, then scales and translates; for a 2 by 1
-        /// quad at (3,0) with no rotation that gives (2,-0.5) to (4,0.5).
+        /// Scales then rotates the unit corners, as World does, takes their bounds, then translates;
+        /// for a 2 by 1 quad at (3,0) with no rotation that gives (2,-0.5) to (4,0.5).
         /// </summary>
         public override AABB BoxAABB
         {
@@ -315,7 +315,7 @@ namespace ObsaRa
                 Vector2[] point = new Vector2[4];
                 for (int i = 0; i < 4; ++i)
                 {
-                    point[i] = new Vector2(m_xVertexData.m_axVertices[i].Position.X, m_xVertexData.m_axVertices[i].Position.Y);
+                    point[i] = new Vector2(m_xVertexData.m_axVertices[i].Position.X * Size.X, m_xVertexData.m_axVertices[i].Position.Y * Size.Y);
 
                     point[i] = HelperFunctions.RotatePoint(point[i], Rotation);
                 }
@@ -341,11 +341,6 @@ namespace ObsaRa
                         aabb.UpperBound.Y = point[i].Y;
                     }
                 }
-
-                aabb.LowerBound.X *= Size.X;
-                aabb.LowerBound.Y *= Size.Y;
-                aabb.UpperBound.X *= Size.X;
-                aabb.UpperBound.Y *= Size.Y;
 
                 aabb.LowerBound.X += Position.X;
                 aabb.LowerBound.Y += Position.Y;
@@ -384,6 +379,11 @@ namespace ObsaRa
             m_xVertexData.m_aiIndices[3] = 0;
             m_xVertexData.m_aiIndices[4] = 2;
             m_xVertexData.m_aiIndices[5] = 3;
+
+            m_xVertexData.m_xVertexBuffer = new VertexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(VertexPositionNormalTexture), m_xVertexData.m_axVertices.Length, BufferUsage.WriteOnly);
+            m_xVertexData.m_xVertexBuffer.SetData(m_xVertexData.m_axVertices);
+            m_xVertexData.m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, IndexElementSize.SixteenBits, m_xVertexData.m_aiIndices.Length, BufferUsage.WriteOnly);
+            m_xVertexData.m_xIndexBuffer.SetData(m_xVertexData.m_aiIndices);
         }
 
         public Vector2 Size

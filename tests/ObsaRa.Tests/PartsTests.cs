@@ -202,6 +202,23 @@ namespace ObsaRa.Tests
         }
 
         [Fact]
+        public void NonPhysicalEntityBoundsAndOutlineMatchItsDrawnQuad()
+        {
+            GameThread.Play("CrabState", (xDriver, xGameThread) => xGameThread.Run(xDriver, () =>
+            {
+                NonPhysicalEntity xSign = xDriver.m_xGame.m_xEntityManager.CreateEntity<NonPhysicalEntity>();
+                xSign.Position = new Vector2(3, 0);
+                xSign.Size = new Vector2(2, 1);
+                xSign.Rotation = MathHelper.PiOver2;
+                // World scales, then turns: the 2 by 1 quad stands up, 1 wide and 2 high.
+                Box2DX.Collision.AABB xBounds = xSign.BoxAABB;
+                Assert.Equal(new[] { 2.5f, -1, 3.5f, 1 }, new[] { xBounds.LowerBound.X, xBounds.LowerBound.Y, xBounds.UpperBound.X, xBounds.UpperBound.Y }.Select(f => MathF.Round(f, 4)));
+                Assert.All(xSign.GetConvexPolygon(), v => Assert.Equal(new Vector2(0.5f, 1), new Vector2(MathF.Round(Math.Abs(v.X - 3), 4), MathF.Round(Math.Abs(v.Y), 4))));
+                xSign.Render();
+            }));
+        }
+
+        [Fact]
         public void SplitStaticMakesOneEntityPerPolygon()
         {
             GameThread.Play("CrabState", (xDriver, xGameThread) =>
