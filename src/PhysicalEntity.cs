@@ -117,13 +117,13 @@ namespace ObsaRa
 			get { return HelperFunctions.Box2dVector2ToXna(m_xBox2dBody.GetPosition()); }
 			// SetXForm takes position and angle together, so the current angle is passed back to
 			// keep it unchanged.
-			set { m_xBox2dBody.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), m_xBox2dBody.GetAngle()); }
+			set { m_xBox2dBody.SetXForm(HelperFunctions.XnaVector2ToBox2d(value), m_xBox2dBody.GetAngle()); m_bCalculateBoundings = true; }
 		}
 		
 		public override float Rotation
 		{
 			get { return m_xBox2dBody.GetAngle(); }
-			set { m_xBox2dBody.SetXForm(m_xBox2dBody.GetPosition(), value); }
+			set { m_xBox2dBody.SetXForm(m_xBox2dBody.GetPosition(), value); m_bCalculateBoundings = true; }
 		}
 		
 		public override float RotationVelocity
@@ -430,11 +430,11 @@ namespace ObsaRa
 				polygon.m_axVertices[j].Position.X = xVertices[j].X;
 				polygon.m_axVertices[j].Position.Y = xVertices[j].Y;
 				polygon.m_axVertices[j].Position.Z = 0;
-				// Positions are divided by the diameter, then shifted by half the radius, then
-				// negated. For a radius of 1, the point (1,0) gives a U of -(0.5-0.5)=0.
+				// Positions are divided by the diameter, then shifted by a half, then negated, so
+				// U and V run 0..1 over the circle; the point (r,0) gives a U of -(0.5-0.5)=0.
 				polygon.m_axVertices[j].TextureCoordinate = (xVertices[j] / (xCircleShape.GetRadius() * 2));
-				polygon.m_axVertices[j].TextureCoordinate.X -= xCircleShape.GetRadius() * 0.5f;
-				polygon.m_axVertices[j].TextureCoordinate.Y -= xCircleShape.GetRadius() * 0.5f;
+				polygon.m_axVertices[j].TextureCoordinate.X -= 0.5f;
+				polygon.m_axVertices[j].TextureCoordinate.Y -= 0.5f;
 				polygon.m_axVertices[j].TextureCoordinate *= -1;
 			}
 			
@@ -545,7 +545,10 @@ namespace ObsaRa
 				}
 			}
 						
-			// New GPU buffers are created on every call, including each texture change.
+			// New GPU buffers are created on every call, including each texture change; the old
+			// ones are released first.
+			m_xVertexBuffer?.Dispose();
+			m_xIndexBuffer?.Dispose();
 			m_xVertexBuffer = new VertexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, typeof(VertexPositionNormalTexture), m_xRenderPolygon.m_axVertices.Length, BufferUsage.WriteOnly);
 			m_xVertexBuffer.SetData(m_xRenderPolygon.m_axVertices);
 			m_xIndexBuffer = new IndexBuffer(m_xGraphicsDeviceManager.GraphicsDevice, IndexElementSize.SixteenBits, m_xRenderPolygon.m_aiIndices.Length, BufferUsage.WriteOnly);
