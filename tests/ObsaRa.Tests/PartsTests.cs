@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Box2DX.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -155,6 +156,7 @@ namespace ObsaRa.Tests
                 xDistance.Initialize(xA.Body, xC.Body, new Box2DX.Common.Vector2(-3, 2), new Box2DX.Common.Vector2(0, -5));
                 PrismaticJointDef xPrismatic = new PrismaticJointDef();
                 xPrismatic.Initialize(xC.Body, xB.Body, new Box2DX.Common.Vector2(3, 2), new Box2DX.Common.Vector2(0, 1));
+                xPrismatic.ReferenceAngle = 0.5f;
                 foreach (JointDef xDef in new JointDef[] { xRevolute, xDistance, xPrismatic })
                 {
                     xEntityManager.m_xB2World.CreateJoint(xDef).UserData = xDef;
@@ -177,6 +179,9 @@ namespace ObsaRa.Tests
                     xEntityManager.CreateEntity(xBody);
                 }
                 xEntityManager.CreateEntity(xSignData);
+                // The saved ID is taken now, so the copy is kept under a fresh one.
+                NonPhysicalEntity xSignCopy = xEntityManager.CreateEntity(xSignData);
+                Assert.Same(xSignCopy, xEntityManager.Get(xSignCopy.ID));
                 xEntityManager.CreateJoints(xJoints);
                 xEffect.SetLightSaveData(xLights);
 
@@ -188,11 +193,28 @@ namespace ObsaRa.Tests
                 JointSaveData xJointsAgain = xEntityManager.GetJointSaveData();
                 Assert.Equal((xA.ID, xB.ID), xJointsAgain.m_axRevoluteJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
                 Assert.Equal((xA.ID, xC.ID), xJointsAgain.m_axDistanceJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
-                Assert.Equal((xC.ID, xB.ID), xJointsAgain.m_axPrismaticJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2)).Single());
+                Assert.Equal((xC.ID, xB.ID, 0.5f), xJointsAgain.m_axPrismaticJoints.Select(x => (x.m_iBodyID1, x.m_iBodyID2, x.m_fReferenceAngle)).Single());
                 PointLight xLightAgain = xEffect.m_axPointLights.Single();
                 Assert.Equal((int)xA.ID, xLightAgain.SaveData.m_iOwnerID);
                 Assert.Equal(new Vector3(-3, 3, 2), xLightAgain.Position);
                 Assert.Equal(new Vector4(1, 0.5f, 0.25f, 1), xLightAgain.DiffuseColor);
+            }));
+        }
+
+        [Fact]
+        public void NonPhysicalEntityBoundsAndOutlineMatchItsDrawnQuad()
+        {
+            GameThread.Play("CrabState", (xDriver, xGameThread) => xGameThread.Run(xDriver, () =>
+            {
+                NonPhysicalEntity xSign = xDriver.m_xGame.m_xEntityManager.CreateEntity<NonPhysicalEntity>();
+                xSign.Position = new Vector2(3, 0);
+                xSign.Size = new Vector2(2, 1);
+                xSign.Rotation = MathHelper.PiOver2;
+                // World scales, then turns: the 2 by 1 quad stands up, 1 wide and 2 high.
+                Box2DX.Collision.AABB xBounds = xSign.BoxAABB;
+                Assert.Equal(new[] { 2.5f, -1, 3.5f, 1 }, new[] { xBounds.LowerBound.X, xBounds.LowerBound.Y, xBounds.UpperBound.X, xBounds.UpperBound.Y }.Select(f => MathF.Round(f, 4)));
+                Assert.All(xSign.GetConvexPolygon(), v => Assert.Equal(new Vector2(0.5f, 1), new Vector2(MathF.Round(Math.Abs(v.X - 3), 4), MathF.Round(Math.Abs(v.Y), 4))));
+                xSign.Render();
             }));
         }
 
@@ -249,6 +271,13 @@ namespace ObsaRa.Tests
             Assert.True(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(0.5f, 3.5f)));
             Assert.True(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(3.5f, 0.5f)));
             Assert.False(HelperFunctions.IsPointInAnyConvexPolygon(aavPieces, new Vector2(2.5f, 2.5f)));
+            // A point on an edge leaves three vertices in a line, where no piece starts.
+            List<Vector2> avSquare = new List<Vector2> { new Vector2(0, 0), new Vector2(0, 2), new Vector2(2, 2), new Vector2(2, 0), new Vector2(1, 0) };
+            Task<List<List<Vector2>>> xSplit = Task.Run(() => HelperFunctions.SplitConcavePolygon(avSquare));
+            Assert.True(xSplit.Wait(10000), "the split never ends");
+            Assert.Equal(4, xSplit.Result.Single().Count);
+            Assert.Equal(2.0f, HelperFunctions.Modulus(-4, 3));
+            Assert.Equal(0.0f, HelperFunctions.Modulus(6, 3));
 
             Vector2 vA = new Vector2(0, 0), vB = new Vector2(0, 4), vC = new Vector2(4, 0);
             Assert.True(HelperFunctions.IsPointInTriangle(vA, vB, vC, new Vector2(1, 1)));
