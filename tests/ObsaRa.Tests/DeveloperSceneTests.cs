@@ -111,8 +111,17 @@ namespace ObsaRa.Tests
                 xDriver.Screenshot();
                 Assert.True(GameThread.Lit(xDriver, 639, 359, 641, 361), "the chain");
                 Assert.True(GameThread.Lit(xDriver, 0, 425, 1280, 470), "the ground");
-                xDriver.Frames(120);
-                Assert.True((xCamera.LookAt - vStart).Length() > 0.1f);
+                // Random weights may bring the chain back near its start, so the path it takes is
+                // measured, not where it ends.
+                float fPath = 0;
+                Vector3 vLast = vStart;
+                for (int i = 0; i < 120; i++)
+                {
+                    xDriver.Frames(1);
+                    fPath += (xCamera.LookAt - vLast).Length();
+                    vLast = xCamera.LookAt;
+                }
+                Assert.True(fPath > 0.1f);
                 // Over the ground's top, and no higher than the fourth body stands with the last
                 // three bodies upright on the ground (6.5), with a unit to spare for a hop.
                 Assert.InRange(xCamera.LookAt.Y, -1.0f, 7.5f);
