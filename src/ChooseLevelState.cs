@@ -47,7 +47,7 @@ namespace ObsaRa
 					this.m_xGame.m_xStateManager.ChangeState("LoadLevelState");
 					// Every seat is cleared before the pressing controller joins as player 0. The
 					// level then starts with only that pad, whichever seat it used before.
-					for (int i = 0; i < 4; i++)
+					for (int i = 0; i < Defines.MAX_NUMBER_OF_PLAYERS; i++)
 					{
 						this.m_xGame.m_xPlayerManager.LeaveGame(i);
 					}
@@ -239,11 +239,9 @@ namespace ObsaRa
 			// selection.
 			if (this.m_iSelectedIndex > 0)
 			{
-				Microsoft.Xna.Framework.Rectangle safeArea2 = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D previousTexture = this.m_xGame.m_xTextureManager.GetTexture(this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex - 1].sName).m_xTexture;
-				Microsoft.Xna.Framework.Rectangle previousRect = new Microsoft.Xna.Framework.Rectangle(safeArea2.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea2.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
-				Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(255, 255, 255, 125);
-				this.m_xGame.m_xGUIManager.DrawImage(previousTexture, previousRect, color);
+				Microsoft.Xna.Framework.Rectangle previousRect = new Microsoft.Xna.Framework.Rectangle(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
+				this.m_xGame.m_xGUIManager.DrawImage(previousTexture, previousRect, new Microsoft.Xna.Framework.Color(255, 255, 255, 125));
 				// The trial overlay rule is index above 4, the same as for the centre thumbnail.
 				if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode && this.m_iSelectedIndex - 1 > 4)
 				{
@@ -254,11 +252,9 @@ namespace ObsaRa
 			// level can be seen as the next thumbnail.
 			if (this.m_iSelectedIndex + 1 < this.m_xGameProgress.m_xLevelList.m_axLevelData.Count)
 			{
-				Microsoft.Xna.Framework.Rectangle safeArea3 = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D nextTexture = this.m_xGame.m_xTextureManager.GetTexture(this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex + 1].sName).m_xTexture;
-				Microsoft.Xna.Framework.Rectangle nextRect = new Microsoft.Xna.Framework.Rectangle(safeArea3.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea3.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
-				Microsoft.Xna.Framework.Color color2 = new Microsoft.Xna.Framework.Color(255, 255, 255, 125);
-				this.m_xGame.m_xGUIManager.DrawImage(nextTexture, nextRect, color2);
+				Microsoft.Xna.Framework.Rectangle nextRect = new Microsoft.Xna.Framework.Rectangle(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 100 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 450, 225);
+				this.m_xGame.m_xGUIManager.DrawImage(nextTexture, nextRect, new Microsoft.Xna.Framework.Color(255, 255, 255, 125));
 				if (Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode && this.m_iSelectedIndex + 1 > 4)
 				{
 					this.m_xGame.m_xGUIManager.DrawImage(unavailableTexture.m_xTexture, nextRect, Microsoft.Xna.Framework.Color.White);
@@ -285,55 +281,45 @@ namespace ObsaRa
 				Level level = this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex];
 				if (progressLevelData.fBestTime < level.m_xLevelData.m_fGoldTime)
 				{
-					Microsoft.Xna.Framework.Point location = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location, Microsoft.Xna.Framework.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 				}
 				else if (progressLevelData.fBestTime < level.m_xLevelData.m_fSilverTime)
 				{
-					Microsoft.Xna.Framework.Point location2 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location2, Microsoft.Xna.Framework.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 				}
 				else if (progressLevelData.fBestTime < level.m_xLevelData.m_fBronsTime)
 				{
-					Microsoft.Xna.Framework.Point location3 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location3, Microsoft.Xna.Framework.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 				}
 			}
 			if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].bHasFoundSecret)
 			{
-				Microsoft.Xna.Framework.Rectangle safeArea2 = this.m_xGame.m_xGUIManager.SafeArea;
-				Microsoft.Xna.Framework.Point location4 = new Microsoft.Xna.Framework.Point(safeArea2.Center.X - 150 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea2.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-				this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location4, Microsoft.Xna.Framework.Color.White);
+				this.m_xGame.m_xGUIManager.DrawImage(secretTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 150 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 			}
 			if (this.m_iSelectedIndex > 0)
 			{
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex - 1].bHasClearedLevel)
 				{
-					ProgressLevelData progressLevelData2 = this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex - 1];
+					ProgressLevelData previousProgressLevelData = this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex - 1];
 					Level previousLevel = this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex - 1];
-					if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fGoldTime)
+					if (previousProgressLevelData.fBestTime < previousLevel.m_xLevelData.m_fGoldTime)
 					{
-						Microsoft.Xna.Framework.Point location5 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location5, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
-					else if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fSilverTime)
+					else if (previousProgressLevelData.fBestTime < previousLevel.m_xLevelData.m_fSilverTime)
 					{
-						Microsoft.Xna.Framework.Point location6 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location6, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
-					else if (progressLevelData2.fBestTime < previousLevel.m_xLevelData.m_fBronsTime)
+					else if (previousProgressLevelData.fBestTime < previousLevel.m_xLevelData.m_fBronsTime)
 					{
-						Microsoft.Xna.Framework.Point location7 = new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location7, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 700 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
 				}
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex - 1].bHasFoundSecret)
 				{
-					Microsoft.Xna.Framework.Rectangle safeArea3 = this.m_xGame.m_xGUIManager.SafeArea;
 					// The secret icon sits 75 design units right of the medal for the same level,
 					// the same spacing used for the centre and next slots.
-					Microsoft.Xna.Framework.Point location8 = new Microsoft.Xna.Framework.Point(safeArea3.Center.X - 625 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea3.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location8, Microsoft.Xna.Framework.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 625 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 				}
 			}
 			// Unlike DrawLevels, medals for the next level are drawn only while it is unlocked.
@@ -341,29 +327,24 @@ namespace ObsaRa
 			{
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex + 1].bHasClearedLevel)
 				{
-					ProgressLevelData progressLevelData3 = this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex + 1];
+					ProgressLevelData nextProgressLevelData = this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex + 1];
 					Level nextLevel = this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex + 1];
-					if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fGoldTime)
+					if (nextProgressLevelData.fBestTime < nextLevel.m_xLevelData.m_fGoldTime)
 					{
-						Microsoft.Xna.Framework.Point location9 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, location9, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
-					else if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fSilverTime)
+					else if (nextProgressLevelData.fBestTime < nextLevel.m_xLevelData.m_fSilverTime)
 					{
-						Microsoft.Xna.Framework.Point location10 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, location10, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
-					else if (progressLevelData3.fBestTime < nextLevel.m_xLevelData.m_fBronsTime)
+					else if (nextProgressLevelData.fBestTime < nextLevel.m_xLevelData.m_fBronsTime)
 					{
-						Microsoft.Xna.Framework.Point location11 = new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, location11, Microsoft.Xna.Framework.Color.White);
+						this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 250 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 					}
 				}
 				if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex + 1].bHasFoundSecret)
 				{
-					Microsoft.Xna.Framework.Rectangle safeArea4 = this.m_xGame.m_xGUIManager.SafeArea;
-					Microsoft.Xna.Framework.Point location12 = new Microsoft.Xna.Framework.Point(safeArea4.Center.X + 325 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea4.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, location12, Microsoft.Xna.Framework.Color.White);
+					this.m_xGame.m_xGUIManager.DrawImage(secretTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X + 325 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 40 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
 				}
 			}
 		}
@@ -377,20 +358,20 @@ namespace ObsaRa
 			// Without a clear, the best time shows as dashes rather than a stored value.
 			if (this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].bHasClearedLevel)
 			{
-				this.m_xGame.m_xGUIManager.DrawString("Best Time: " + HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].fBestTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+				this.m_xGame.m_xGUIManager.DrawString("Best Time: " + HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_xProgress.m_axProgressLevelData[this.m_iSelectedIndex].fBestTime), new Microsoft.Xna.Framework.Vector2(safeArea.Center.X, safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 			else
 			{
-				this.m_xGame.m_xGUIManager.DrawString("Best Time: ---", new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+				this.m_xGame.m_xGUIManager.DrawString("Best Time: ---", new Microsoft.Xna.Framework.Vector2(safeArea.Center.X, safeArea.Top + 410 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 			// Target rows are 70 design units apart, and each time label sits 30 units below its
 			// medal icon.
 			this.m_xGame.m_xGUIManager.DrawImage(goldMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 440 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fGoldTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 470 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fGoldTime), new Microsoft.Xna.Framework.Vector2(safeArea.Center.X, safeArea.Top + 470 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			this.m_xGame.m_xGUIManager.DrawImage(silverMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 510 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fSilverTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 540 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fSilverTime), new Microsoft.Xna.Framework.Vector2(safeArea.Center.X, safeArea.Top + 540 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			this.m_xGame.m_xGUIManager.DrawImage(bronzeMedalTexture, new Microsoft.Xna.Framework.Point(safeArea.Center.X - 225 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 580 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White);
-			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fBronsTime), new Microsoft.Xna.Framework.Vector2((float)safeArea.Center.X, (float)(safeArea.Top + 610 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawString(HelperFunctions.ConvertTimeToString(this.m_xGameProgress.m_axLevels[this.m_iSelectedIndex].m_xLevelData.m_fBronsTime), new Microsoft.Xna.Framework.Vector2(safeArea.Center.X, safeArea.Top + 610 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 		}
 
 		/// <summary>
@@ -406,11 +387,8 @@ namespace ObsaRa
 				Microsoft.Xna.Framework.Rectangle safeArea = this.m_xGame.m_xGUIManager.SafeArea;
 				Microsoft.Xna.Framework.Graphics.Texture2D lockTexture = this.m_xGame.m_xTextureManager.GetTexture("Lock").m_xTexture;
 				Microsoft.Xna.Framework.Rectangle destPos = new Microsoft.Xna.Framework.Rectangle(safeArea.Center.X + 350 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 125 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY, 250, 150);
-				Microsoft.Xna.Framework.Color color = new Microsoft.Xna.Framework.Color(255, 255, 255, 255);
-				this.m_xGame.m_xGUIManager.DrawImage(lockTexture, destPos, color);
-				GUIManager guiManager = this.m_xGame.m_xGUIManager;
-				int points = this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex + 1].iPoints;
-				guiManager.DrawString(points.ToString(), new Microsoft.Xna.Framework.Vector2((float)(safeArea.Center.X + 450 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX), (float)(safeArea.Top + 300 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+				this.m_xGame.m_xGUIManager.DrawImage(lockTexture, destPos, Microsoft.Xna.Framework.Color.White);
+				this.m_xGame.m_xGUIManager.DrawString(this.m_xGameProgress.m_xLevelList.m_axLevelData[this.m_iSelectedIndex + 1].iPoints.ToString(), new Microsoft.Xna.Framework.Vector2(safeArea.Center.X + 450 * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX, safeArea.Top + 300 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
 			}
 		}
 
@@ -447,8 +425,8 @@ namespace ObsaRa
 			this.m_xGame.m_xGUIManager.DrawImage(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture, this.GetCenter(this.m_xGame.m_xTextureManager.GetTexture("background").m_xTexture), Microsoft.Xna.Framework.Color.White);
 			// The level name comes from the progress data at the selected index, so that list must
 			// hold at least as many entries as there are unlocked levels.
-			this.m_xGame.m_xGUIManager.DrawString(this.m_xGameProgress.GetProgress().m_axLevelData[this.m_iSelectedIndex].sName, new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Center.X, (float)(this.m_xGame.m_xGUIManager.SafeArea.Top + 360 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY)), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
-			this.m_xGame.m_xGUIManager.DrawString("  Total Points " + this.m_xGameProgress.GetPoints().ToString(), new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xGUIManager.SafeArea.Left, (float)this.m_xGame.m_xGUIManager.SafeArea.Bottom), Microsoft.Xna.Framework.Color.White, Alignment.Bottom, 1f);
+			this.m_xGame.m_xGUIManager.DrawString(this.m_xGameProgress.GetProgress().m_axLevelData[this.m_iSelectedIndex].sName, new Microsoft.Xna.Framework.Vector2(this.m_xGame.m_xGUIManager.SafeArea.Center.X, this.m_xGame.m_xGUIManager.SafeArea.Top + 360 * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY), Microsoft.Xna.Framework.Color.White, Alignment.Center, 1f);
+			this.m_xGame.m_xGUIManager.DrawString("  Total Points " + this.m_xGameProgress.GetPoints().ToString(), new Microsoft.Xna.Framework.Vector2(this.m_xGame.m_xGUIManager.SafeArea.Left, this.m_xGame.m_xGUIManager.SafeArea.Bottom), Microsoft.Xna.Framework.Color.White, Alignment.Bottom, 1f);
 			this.DrawLevels();
 			this.DrawMedals();
 			this.DrawTime();
@@ -548,12 +526,12 @@ namespace ObsaRa
 		/// </summary>
 		public Microsoft.Xna.Framework.Point GetCenter(Microsoft.Xna.Framework.Graphics.Texture2D xTexture)
 		{
-			Microsoft.Xna.Framework.Vector2 vector = new Microsoft.Xna.Framework.Vector2((float)this.m_xGame.m_xScreenRect.Center.X, (float)this.m_xGame.m_xScreenRect.Center.Y);
-			Microsoft.Xna.Framework.Vector2 vector2 = default(Microsoft.Xna.Framework.Vector2);
-			vector2.X = (float)(xTexture.Width * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX);
-			vector2.Y = (float)(xTexture.Height * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY);
-			vector -= vector2 / 2f;
-			return new Microsoft.Xna.Framework.Point((int)vector.X, (int)vector.Y);
+			Microsoft.Xna.Framework.Vector2 center = new Microsoft.Xna.Framework.Vector2(this.m_xGame.m_xScreenRect.Center.X, this.m_xGame.m_xScreenRect.Center.Y);
+			Microsoft.Xna.Framework.Vector2 scaledSize = default(Microsoft.Xna.Framework.Vector2);
+			scaledSize.X = xTexture.Width * this.m_xGame.m_xScreenRect.Width / this.m_xGame.m_iScreenMaxSizeX;
+			scaledSize.Y = xTexture.Height * this.m_xGame.m_xScreenRect.Height / this.m_xGame.m_iScreenMaxSizeY;
+			center -= scaledSize / 2f;
+			return new Microsoft.Xna.Framework.Point((int)center.X, (int)center.Y);
 		}
 	}
 }
