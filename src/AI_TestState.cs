@@ -77,14 +77,14 @@ namespace ObsaRa
         {
             for (int i = 0; i < 5 * 500; i++)
             {
-                for (int n = 0; n < 5; n++)
+                for (int n = 0; n < NUM_OF_BODIES - 1; n++)
                 {
                     inputs[n * 3] = m_axJoints[n].JointAngle;
                     inputs[n * 3 + 1] = m_axEntities[n].Position.X;
                     inputs[n * 3 + 2] = m_axEntities[n].Position.Y;
                 }
                 feedForward();
-                for (int n = 0; n < 5; n++)
+                for (int n = 0; n < NUM_OF_BODIES - 1; n++)
                 {
                     // A sigmoid output in (0,1) maps to a motor speed in (-15,15). An output of
                     // 0.5 stops the joint.
@@ -108,14 +108,14 @@ namespace ObsaRa
                 m_xEntityManager.Update(16.0f);
                 m_iFrames = 0;
             }
-            for (int n = 0; n < 5; n++)
+            for (int n = 0; n < NUM_OF_BODIES - 1; n++)
             {
                 inputs[n * 3] = m_axJoints[n].JointAngle;
                 inputs[n * 3 + 1] = m_axEntities[n].Position.X;
                 inputs[n * 3 + 2] = m_axEntities[n].Position.Y;
             }
             feedForward();
-            for (int n = 0; n < 5; n++)
+            for (int n = 0; n < NUM_OF_BODIES - 1; n++)
             {
                 m_axJoints[n].MotorSpeed = (actual[n] - 0.5f) * 30;
             }
@@ -137,10 +137,8 @@ namespace ObsaRa
             SetUpJoints();
             AssignRandomWeights();
             Simulate();
-            float[,] bestwih = new float[INPUT_NEURONS + 1, HIDDEN_NEURONS];
-            float[,] bestwho = new float[HIDDEN_NEURONS + 1, OUTPUT_NEURONS];
-            bestwih = (float[,])wih.Clone();
-            bestwho = (float[,])who.Clone();
+            float[,] bestwih = (float[,])wih.Clone();
+            float[,] bestwho = (float[,])who.Clone();
             // Every run is scored on the last body's X, the end of the chain.
             float lastScore = m_axEntities[NUM_OF_BODIES - 1].Position.X;
             for (int n = 0; n < 10; n++)
@@ -215,7 +213,7 @@ namespace ObsaRa
         }
         void CreateGround()
         {
-            PhysicalEntity a_Body = (PhysicalEntity)m_xEntityManager.CreateEntity<PhysicalEntity>();
+            PhysicalEntity a_Body = m_xEntityManager.CreateEntity<PhysicalEntity>();
             // No mass is set on this body, so Box2D treats it as static.
             BodyDef a_BodyDef = new BodyDef();
             a_BodyDef.Position.X = 0;

@@ -4,10 +4,6 @@ namespace ObsaRa
 {
     public static class Defines
     {
-        /// <summary>
-        /// RenderManager's arrays are hard-sized to 11, so changing this value needs matching array
-        /// sizes.
-        /// </summary>
         public const int NUMBER_OF_LAYERS = 11; //List of layers and how many should appear for sorting.
         //0 is the most back
         //10 is the most front.
@@ -16,7 +12,7 @@ namespace ObsaRa
         public const bool FULL_SCREEN = false;
 
         /// <summary>
-        /// Matches the four camera and viewport slots in RenderManager.
+        /// Sizes the controller slots in InputManager and the camera slots in RenderManager.
         /// </summary>
         public const int MAX_NUMBER_OF_PLAYERS = 4;
 

@@ -27,18 +27,18 @@ namespace ObsaRa
         public Box2DX.Collision.AABB CullingBox { set { m_xCullingAABB = value; } }
         
         // We need to loop through the layers and render th
-        private List<EntityBase>[] m_aaxRenderLayerLists = new List<EntityBase>[11];  // We statically need a list per layer up to the maximum number of layers
-        private bool[] m_abRenderLayer = new bool[11];
+        private List<EntityBase>[] m_aaxRenderLayerLists = new List<EntityBase>[Defines.NUMBER_OF_LAYERS];  // We statically need a list per layer up to the maximum number of layers
+        private bool[] m_abRenderLayer = new bool[Defines.NUMBER_OF_LAYERS];
         /// <summary>
         /// Z translation per layer, filled by InitLayerOffsetArray: layer 0 sits at -25 and layer
         /// 10 at +25, in steps of 5.
         /// </summary>
-        private float[] m_afLayerOffsets = new float[11];
+        private float[] m_afLayerOffsets = new float[Defines.NUMBER_OF_LAYERS];
 
         //The basic effect that is used for rendering
         public ElviliaEffect m_xBasicEffect;
         public Camera m_xCamera;
-        private Camera[] m_axCameras = new Camera[4];
+        private Camera[] m_axCameras = new Camera[Defines.MAX_NUMBER_OF_PLAYERS];
     
         /*Basic data we use in our rendering
         * Matrix is used to tell the GrobalFX shader how to "move" the object from its position
@@ -63,7 +63,7 @@ namespace ObsaRa
         private int m_iActivePlayerCameras = 0;
  
         private Viewport m_xDefaultViewport;
-        private Viewport[] m_axQuadViewports = new Viewport[4];
+        private Viewport[] m_axQuadViewports = new Viewport[Defines.MAX_NUMBER_OF_VIEWPORTS];
         private Viewport[] m_axSplitViewports = new Viewport[2];
 
         private VertexData m_xVertexData;
@@ -79,7 +79,7 @@ namespace ObsaRa
 
             // Each quad viewport starts as a copy of the full viewport, then its width and height
             // are halved with integer division.
-            for(int i = 0; i < 4; i++)
+            for(int i = 0; i < Defines.MAX_NUMBER_OF_VIEWPORTS; i++)
             {
                 m_axQuadViewports[i] = m_xDefaultViewport;
 
