@@ -899,17 +899,17 @@ namespace ObsaRa
         //===========================================================================================
 		public void CheckOutOfBounds()
         {
-            Box2DX.Common.Vector2 m_vPosition = m_xVehicle.GetPosition();
+            Box2DX.Common.Vector2 vPosition = m_xVehicle.GetPosition();
             // Leaving past the left edge, past the right edge (X + W) or below Y - H reloads the
             // level; there is no test against the top, so the car may fly above the bounds without
             // a reload.
-            if (m_vPosition.X < m_fBoundsX || m_vPosition.X > m_fBoundsX + m_fBoundsW || m_vPosition.Y < m_fBoundsY - m_fBoundsH)
+            if (vPosition.X < m_fBoundsX || vPosition.X > m_fBoundsX + m_fBoundsW || vPosition.Y < m_fBoundsY - m_fBoundsH)
             {
                 // The reload only happens while the play state is current, so a car updated during
                 // another state (a menu or a load) cannot trigger a state change.
-                PlayLevelState obt = m_xGame.m_xStateManager.CurrentState as PlayLevelState;
+                PlayLevelState xPlayLevelState = m_xGame.m_xStateManager.CurrentState as PlayLevelState;
 
-                if (obt == null)
+                if (xPlayLevelState == null)
                 {
                     return;
                 }

@@ -15,8 +15,7 @@ namespace ObsaRa
 
         public void Update(GameTime xGameTime)
         {
-            // Uses real elapsed time rather than game time, so the count follows actual frames
-            // drawn.
+            // Counts frames against elapsed game time.
             float fElapsed = (float) xGameTime.ElapsedGameTime.TotalSeconds;
             m_fFrameCount++;
             m_fTimeSinceLastUpdate += fElapsed;
@@ -41,7 +40,7 @@ namespace ObsaRa
 
     public class LinesIntercept
     {
-        public bool b;
+        public bool bIntersects;
         public float x;
         public float y;
     }
@@ -205,18 +204,16 @@ namespace ObsaRa
         public static string ConvertTimeToString(float fTime)
         {
             int iSeconds = (int) (decimal)fTime;
-            float fSeconds = (float)iSeconds;
-            int iThousands = (int) (((decimal)fTime - (decimal)fSeconds) * 100);
+            int iHundredths = (int) (((decimal)fTime - iSeconds) * 100);
 
-            string sTempThousands = iThousands.ToString();
-            if(iThousands < 10 )
-                sTempThousands = "0" + sTempThousands;
+            string sHundredths = iHundredths.ToString();
+            if(iHundredths < 10 )
+                sHundredths = "0" + sHundredths;
 
             int iS = iSeconds % 60;
             int iM = (iSeconds / 60) % 60;
 
-            string fS = iM + ":" + iS + ":" + sTempThousands;
-            return fS; 
+            return iM + ":" + iS + ":" + sHundredths;
         }
 
         /// <summary>
@@ -226,12 +223,11 @@ namespace ObsaRa
         public static List<string> ConvertTimeToStringArray(float fTime)
         {
             int iSeconds = (int)(decimal)fTime;
-            float fSeconds = (float)iSeconds;
-            int iThousands = (int)(((decimal)fTime - (decimal)fSeconds) * 100);
+            int iHundredths = (int)(((decimal)fTime - iSeconds) * 100);
 
-            string sTempThousands = iThousands.ToString();
-            if (iThousands < 10)
-                sTempThousands = "0" + sTempThousands;
+            string sHundredths = iHundredths.ToString();
+            if (iHundredths < 10)
+                sHundredths = "0" + sHundredths;
 
             int iS = iSeconds % 60;
             int iM = (iSeconds / 60) % 60;
@@ -243,7 +239,7 @@ namespace ObsaRa
             List<string> vsReturn = new List<string>();
             vsReturn.Add("" + iM + ":");
             vsReturn.Add( "" + sTempS + ":");
-            vsReturn.Add( "" + sTempThousands);
+            vsReturn.Add( "" + sHundredths);
             return vsReturn;
         }
        
@@ -526,9 +522,9 @@ namespace ObsaRa
         }
 
         /// <summary>
-        /// Intersects segment 1-2 with segment 3-4. b stays false for parallel or collinear
-        /// segments (denom 0) or when either parameter falls outside 0..1. Example: (0,0)-(2,2) and
-        /// (0,2)-(2,0) meet at (1,1) with uA = 0.5.
+        /// Intersects segment 1-2 with segment 3-4. bIntersects stays false for parallel or
+        /// collinear segments (denom 0) or when either parameter falls outside 0..1. Example:
+        /// (0,0)-(2,2) and (0,2)-(2,0) meet at (1,1) with uA = 0.5.
         /// </summary>
         public static LinesIntercept LineToLineIntersect( float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4)
         {
@@ -544,7 +540,7 @@ namespace ObsaRa
                 {
                     XInt = x1 + uA * (x2 - x1);
                     YInt = y1 + uA * (y2 - y1);
-                    xRv.b = true;
+                    xRv.bIntersects = true;
                     xRv.x = XInt;
                     xRv.y = YInt;
                     return xRv;

@@ -218,10 +218,10 @@ namespace ObsaRa
         public Point GetCenter(Texture2D xTexture)
         {
             Vector2 vCenter = new Vector2(m_xGame.m_xScreenRect.Center.X, m_xGame.m_xScreenRect.Center.Y);
-            Vector2 m_vTextureSize = new Vector2();
-            m_vTextureSize.X = xTexture.Width * m_xGame.m_xScreenRect.Width / m_xGame.m_iScreenMaxSizeX;
-            m_vTextureSize.Y = xTexture.Height * m_xGame.m_xScreenRect.Height / m_xGame.m_iScreenMaxSizeY;
-            vCenter -= m_vTextureSize / 2;
+            Vector2 vTextureSize = new Vector2();
+            vTextureSize.X = xTexture.Width * m_xGame.m_xScreenRect.Width / m_xGame.m_iScreenMaxSizeX;
+            vTextureSize.Y = xTexture.Height * m_xGame.m_xScreenRect.Height / m_xGame.m_iScreenMaxSizeY;
+            vCenter -= vTextureSize / 2;
             return new Point((int)vCenter.X, (int) vCenter.Y);
         }
         public void PlaceMenyButtons()

@@ -17,7 +17,7 @@ namespace ObsaRa
     class TestState : State
     {
         private EntityManager m_xEntityManager;
-        public Car[] m_xCars;
+        public Car[] m_axCars;
         private Camera[] m_axCameras;
         
         private MyContactListener m_xContactListener = new MyContactListener();
@@ -40,12 +40,12 @@ namespace ObsaRa
             // The car and camera arrays are sized by the current player count. End and
             // StateSpecific loop over the same count, so it must not change while this state is
             // active.
-            m_xCars = new Car[m_xGame.m_xOptions.NumberOfPlayers];
+            m_axCars = new Car[m_xGame.m_xOptions.NumberOfPlayers];
             m_axCameras = new Camera[m_xGame.m_xOptions.NumberOfPlayers];
             for(int a = 0; a < m_xGame.m_xOptions.NumberOfPlayers; ++a)
             {
-                m_xCars[a] = m_xEntityManager.CreateEntity<Car>();
-                m_xCars[a].Position = new Vector2(-10, 10);
+                m_axCars[a] = m_xEntityManager.CreateEntity<Car>();
+                m_axCars[a].Position = new Vector2(-10, 10);
                 m_axCameras[a] = m_xGame.m_xCameraManager.CreateCamera();
             }
             // UseCameras takes the cameras as separate arguments, so each supported count from one
@@ -198,8 +198,6 @@ namespace ObsaRa
             // The listener is cleared before the cameras go, so contacts after End cannot shake a
             // camera.
             m_xEntityManager.m_xB2World.SetContactListener(null);
-            Level xLevel = new Level();
-			xLevel.Init(m_xGame);
 
             // Resets the shared default camera to look at the origin from 30 units out before it
             // is used again.
@@ -221,8 +219,7 @@ namespace ObsaRa
             for(int a = 0; a < m_xGame.m_xOptions.NumberOfPlayers; ++a)
             {
 
-                Vector2 vPos = m_xCars[a].Position;
-                float fSpeed= m_xCars[a].Velocity.Length();
+                Vector2 vPos = m_axCars[a].Position;
                 m_axCameras[a].LookAt = new Vector3(vPos, 0);
                 m_axCameras[a].Position = new Vector3(vPos, 40);
 

@@ -18,7 +18,7 @@ namespace ObsaRa.Tests
             GameDriver.Play("TestState", xDriver =>
             {
                 xDriver.Frames(60);
-                Car xCar = Scene(xDriver).m_xCars.Single();
+                Car xCar = Scene(xDriver).m_axCars.Single();
                 Assert.True(xDriver.Screenshot().Count(x => x != Color.Black) > 10000);
                 xDriver.SetAxis(GameDriver.Axis.LeftTrigger, 1);
                 xDriver.Frames(45);
@@ -38,17 +38,17 @@ namespace ObsaRa.Tests
                 xDriver.Frames(5);
                 EntityManager xEntities = xDriver.m_xGame.m_xEntityManager;
                 int iEntities = xEntities.GetEntitiesToRender().Count;
-                Car xFirst = Scene(xDriver).m_xCars[0];
+                Car xFirst = Scene(xDriver).m_axCars[0];
                 xDriver.Press(GameDriver.Button.Y);
                 xDriver.Press(GameDriver.Button.Back);
                 // The reload frees the level and cars it replaces.
-                Assert.NotSame(xFirst, Scene(xDriver).m_xCars[0]);
+                Assert.NotSame(xFirst, Scene(xDriver).m_axCars[0]);
                 Assert.DoesNotContain(xFirst, xEntities.GetEntitiesToRender());
                 Assert.Equal(iEntities, xEntities.GetEntitiesToRender().Count);
                 xDriver.Frames(60);
                 // Player one drives the first car until the d-pad moves it on to the second.
                 xDriver.Press(GameDriver.Button.DPadRight);
-                Car[] axCars = Scene(xDriver).m_xCars;
+                Car[] axCars = Scene(xDriver).m_axCars;
                 Vector2 vFirst = axCars[0].Position;
                 Vector2 vSecond = axCars[1].Position;
                 xDriver.SetAxis(GameDriver.Axis.RightTrigger, 1);
@@ -66,7 +66,7 @@ namespace ObsaRa.Tests
             GameDriver.Play("TestState", xDriver =>
             {
                 xDriver.Frames(30);
-                Assert.Equal(iPlayers, Scene(xDriver).m_xCars.Length);
+                Assert.Equal(iPlayers, Scene(xDriver).m_axCars.Length);
                 xDriver.Screenshot();
                 // The panes are a pixel apart: the gap stays black, each pane shows its car.
                 Assert.False(GameThread.Lit(xDriver, 0, 360, 1280, 361));

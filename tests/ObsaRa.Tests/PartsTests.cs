@@ -283,9 +283,9 @@ namespace ObsaRa.Tests
             Assert.True(HelperFunctions.IsPointInTriangle(vA, vB, vC, new Vector2(1, 1)));
             Assert.False(HelperFunctions.IsPointInTriangle(vA, vB, vC, new Vector2(3, 3)));
             LinesIntercept xCross = HelperFunctions.LineToLineIntersect(0, 0, 2, 2, 0, 2, 2, 0);
-            Assert.Equal((true, 1.0f, 1.0f), (xCross.b, xCross.x, xCross.y));
-            Assert.False(HelperFunctions.LineToLineIntersect(0, 0, 2, 0, 0, 1, 2, 1).b);
-            Assert.False(HelperFunctions.LineToLineIntersect(0, 0, 1, 1, 3, 0, 2, 1).b);
+            Assert.Equal((true, 1.0f, 1.0f), (xCross.bIntersects, xCross.x, xCross.y));
+            Assert.False(HelperFunctions.LineToLineIntersect(0, 0, 2, 0, 0, 1, 2, 1).bIntersects);
+            Assert.False(HelperFunctions.LineToLineIntersect(0, 0, 1, 1, 3, 0, 2, 1).bIntersects);
         }
 
         [Fact]
