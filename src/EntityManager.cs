@@ -97,7 +97,6 @@ namespace ObsaRa
         {
             JointSaveData xJointSaveData = new JointSaveData();
             Joint xJoint = m_xB2World.GetJointList();
-            int iJointNum = 0;
 
             while (xJoint != null)
             {
@@ -167,7 +166,6 @@ namespace ObsaRa
                 xPriJointSave.m_vAnchor2 = HelperFunctions.Box2dVector2ToXna(xDef.LocalAnchor2);
                     xJointSaveData.m_axPrismaticJoints.Add(xPriJointSave);
                 }
-                iJointNum++;
                 xJoint = xJoint.GetNext();
             }
             return xJointSaveData;

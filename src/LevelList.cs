@@ -14,6 +14,6 @@ namespace ObsaRa
     public struct LevelList
     {
         //This is the list holding the list holding of all of the levels.
-        public List<LevelData> m_axLevelData; //We could remove specification for level39s.  Because we create the list during game.
+        public List<LevelData> m_axLevelData; //We could remove specification for level's.  Because we create the list during game.
     }
 }

@@ -10,9 +10,6 @@ namespace ObsaRa
 		
 		public override bool Begin()
 		{
-			Level xLevel = new Level();
-			xLevel.Init(m_xGame);
-			
 			m_xGame.m_xGameProgress.LoadLevel(m_xGame.m_iLevelToLoad);
 
 			m_xGame.m_xCar = m_xGame.m_xEntityManager.CreateEntity<Car>();

@@ -53,8 +53,6 @@ namespace ObsaRa
             m_xVeryBasicEffect.Parameters["View"].SetValue(Matrix.CreateLookAt(v, m_xGame.m_xRenderManager.m_xCamera.LookAt, Vector3.Up));
             m_xVeryBasicEffect.Parameters["Projection"].SetValue(m_xGame.m_xRenderManager.m_xBasicEffect.Projection);
             List<PhysicalEntity> axEntities = m_xGame.m_xEntityManager.GetAllPhysicalEntities();
-            // Start the technique.
-
             // Iterate through each pass in the effect.
             foreach (EffectPass xPass in m_xVeryBasicEffect.CurrentTechnique.Passes)
             {
@@ -68,16 +66,13 @@ namespace ObsaRa
 
                         var xPoly = xEntity.m_xRenderPolygon;
                         // Draws each entity's render polygon with its own texture, so
-                        // CommitChanges must follow the parameter changes above for each entity.
+                        // Apply must follow the parameter changes above for each entity.
                         m_xGame.GraphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, xPoly.m_axVertices, 0, xPoly.m_iVerticesCount, xPoly.m_aiIndices, 0, xEntity.m_iPrimitiveCount);
                     }
                 }
             
             }
-            // Indicate efx has been applied.
-
-            // The back buffer must be restored before the texture is fetched; in XNA 3.1,
-            // GetTexture needs the target unbound.
+            // The back buffer is restored before the render target is used as a texture.
             m_xGame.GraphicsDevice.SetRenderTarget(null);
             m_xTexture = m_xRenderTarget;
         }

@@ -290,7 +290,7 @@ namespace ObsaRa
 
             for (int a = 0; a < m_xProgress.m_axProgressLevelData.Count; ++a)
             {
-                ProgressLevelData kCur = (ProgressLevelData)m_xProgress.m_axProgressLevelData[a];
+                ProgressLevelData kCur = m_xProgress.m_axProgressLevelData[a];
                 if (kCur.bHasClearedLevel)
                 {
                     float fTime = kCur.fBestTime;
